@@ -1,0 +1,69 @@
+using UnityEngine;
+
+namespace SpacecraftAR
+{
+    [System.Serializable]
+    public sealed class MissionAssetList : ReorderableList<MissionAsset> { }
+
+    [CreateAssetMenu(menuName = "SpacecraftAR/Data/Mission Asset")]
+    public class MissionAsset : ScriptableObject, CarouselItemData
+    {
+        [SerializeField]
+        private MenuCardData menuCardData;
+
+        [SerializeField]
+        public VehicleAssetList vehicles;
+
+        public VehicleAsset[] Vehicles
+        {
+            get { return vehicles.Items; }
+        }
+
+        // CarouselItemData implementation
+
+        public string CarouselName
+        {
+            get
+            {
+                // An empty string is returned when the key exists in neither the current language
+                // nor English.
+                string name = ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_TITLE_{0}", menuCardData.LocalizationKey));
+                // Renames the asset to the localized title each time it is read.
+                this.name = name;
+                return name;
+            }
+            set
+            {
+                // The setter assigns to the property itself, so any assignment recurses until the
+                // stack overflows.
+                CarouselName = value;
+            }
+        }
+
+        public string CarouselDescription
+        {
+            get
+            {
+                return ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_SUBTITLE_{0}", menuCardData.LocalizationKey));
+            }
+            set
+            {
+                CarouselDescription = value;
+            }
+        }
+
+        public Sprite CarouselBackground
+        {
+            get { return menuCardData.BackgroundImage; }
+            // As with the other setters here, this recurses endlessly.
+            set { CarouselBackground = value; }
+        }
+
+        public Sprite CarouselBlurredBackground
+        {
+            get { return menuCardData.BlurredBackgroundImage; }
+            set { CarouselBlurredBackground = value; }
+        }
+
+    }//end MissionAsset class
+}
