@@ -10,6 +10,7 @@ namespace SpacecraftAR
 		[SerializeField] private MeshRenderer meshRenderer;
 
 		private DetectedPlane plane;
+		private readonly List<Vector3> boundary, vertices;
 		private readonly List<Color> colors;
 		private readonly List<int> indexes;
 		private Mesh mesh;

@@ -11,7 +11,7 @@ namespace SpacecraftAR
         /// </summary>
         private static readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
-        public static T LocateService<T>() where T : Service
+        public static T LocateService<T>() where T : class, Service
         {
             var type = typeof(T);
 
@@ -24,7 +24,7 @@ namespace SpacecraftAR
             return null;
         }
 
-        public static void RegisterService<T>(T service) where T : Service
+        public static void RegisterService<T>(T service) where T : class, Service
         {
             var type = typeof(T);
 

@@ -8,6 +8,7 @@ namespace SpacecraftAR
         private ARTouchController touchController;
         private ParseConfigFile parseConfig;
         private float initialZPosition;
+        private Vector3 fullsizeScale, previousScale;
 
         public bool IsFullSize { get; private set; }
 

@@ -1,0 +1,127 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using GoogleARCore;
+using TouchScript;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SpacecraftAR.Example
+{
+    /// <summary>
+    /// Plays the phone's user: runs one typed command, then half a second of frames, and shows the screen.
+    /// </summary>
+    public static class Player
+    {
+        public const string Commands = "tap NAME [X Y] | drag NAME DX | scroll NAME Y | type TEXT | back | plane | tracking on|off | grant PERMISSION | deny PERMISSION | focus | wait SECONDS | screen | quit";
+
+        private static readonly Vector2 Centre = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+
+        // Runs one command; returns false for an unknown one.
+        public static bool Run(string line)
+        {
+            var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var rest = words.Length > 1 ? words[1] : string.Empty;
+            switch (words.Length == 0 ? string.Empty : words[0])
+            {
+                case "tap":
+                    var tap = rest.Split(' ');
+                    var at = tap.Length == 3 ? new Vector2(Number(tap[1]), Number(tap[2])) : Centre;
+                    if (tap[0] != "camera" && Find(tap[0]) == null)
+                    {
+                        Console.WriteLine("nothing named " + tap[0] + " is on the screen");
+                        return true;
+                    }
+                    Touches.Tap(tap[0] == "camera" ? null : Find(tap[0]), at);
+                    break;
+                case "drag":
+                    var drag = rest.Split(' ');
+                    Touches.Drag(Find(drag[0]), Centre, Number(drag[1]));
+                    break;
+                case "scroll":
+                    var scroll = rest.Split(' ');
+                    Find(scroll[0]).GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, Number(scroll[1]));
+                    break;
+                case "type":
+                    TouchScreenKeyboard.HostType(rest);
+                    break;
+                case "back":
+                    Engine.PressKey(KeyCode.Escape);
+                    break;
+                case "plane":
+                    Phone.AddPlane(new Vector3(0, -1.4f, 1.5f), 1f);
+                    break;
+                case "tracking":
+                    Phone.Tracking = rest == "on";
+                    break;
+                case "grant":
+                    AndroidRuntimePermissions.Grant(Permission(rest));
+                    break;
+                case "deny":
+                    AndroidRuntimePermissions.Deny(Permission(rest));
+                    break;
+                case "focus":
+                    Engine.SendFocus(true);
+                    break;
+                case "wait":
+                    Engine.RunSeconds(Number(rest));
+                    break;
+                case "screen":
+                    break;
+                default:
+                    return false;
+            }
+            Engine.RunSeconds(0.5f);
+            return true;
+        }
+
+        private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+        private static string Permission(string name) => name.Contains('.') ? name : "android.permission." + name.ToUpperInvariant();
+
+        // The active object of that name, or whose path ends with it; the active view's objects come first.
+        public static GameObject Find(string name)
+        {
+            var view = ActiveView();
+            return Scene.Canvas.GetComponentsInChildren<Transform>()
+                .Where(t => t.name == name || Path(t).EndsWith("/" + name))
+                .OrderBy(t => view != null && Path(t).StartsWith(Path(view.transform) + "/") ? 0 : 1)
+                .Select(t => t.gameObject).FirstOrDefault();
+        }
+
+        public static NavigationViewController ActiveView() =>
+            (NavigationViewController)typeof(NavigationController).GetField("activeViewController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Scene.Navigation);
+
+        private static string Path(Transform t) => t.parent == null || t.parent == Scene.Canvas.transform ? t.name : Path(t.parent) + "/" + t.name;
+
+        // The active view's name, every visible Text as "path: text", then every AR object the camera shows.
+        public static string Screen()
+        {
+            var screen = new StringBuilder();
+            screen.AppendLine("== " + (ActiveView() == null ? "(no view)" : ActiveView().name));
+            foreach (var text in Scene.Canvas.GetComponentsInChildren<Text>())
+            {
+                if (text.enabled && !string.IsNullOrEmpty(text.text) && Ancestors(text.transform).All(t => t.GetComponent<CanvasGroup>() == null || t.GetComponent<CanvasGroup>().alpha > 0))
+                {
+                    screen.AppendLine(Path(text.transform).Replace("ViewContainer/", string.Empty) + ": " + text.text.Replace("\n", "\\n"));
+                }
+            }
+            foreach (var ar in UnityEngine.Object.FindObjectsOfType<ARObject>())
+            {
+                var p = ar.transform.position;
+                var s = ar.transform.localScale;
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "[AR] {0} at ({1:0.##}, {2:0.##}, {3:0.##}) scale {4:0.##}", ar.name, p.x, p.y, p.z, s.x));
+            }
+            return screen.ToString();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Transform> Ancestors(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                yield return t;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SpacecraftAR
+{
+    public interface NavigationLock
+    {
+        bool Locked { get; }
+    }
+}

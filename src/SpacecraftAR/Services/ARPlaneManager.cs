@@ -1,0 +1,7 @@
+namespace SpacecraftAR.Services
+{
+    public interface ARPlaneManager : Service
+    {
+        int DetectedPlaneCount { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpacecraftAR.Services
+{
+    public interface ARSessionManager : Service
+    {
+        ARSessionStatus Status { get; }
+
+        void StartAR();
+        void PauseAR();
+        void StopAR();
+    }
+}

@@ -1,0 +1,9 @@
+namespace SpacecraftAR.Services
+{
+    public enum ARSessionStatus
+    {
+        Running,
+        Paused,
+        Stopped
+    }
+}

@@ -1,0 +1,221 @@
+// Stand-in for ARCore SDK for Unity's GoogleARCore session API (Session, AsyncTask, Frame.Raycast, APK checks), driven by
+// the phone's state in GoogleARCore.Phone.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GoogleARCore
+{
+    public enum SessionStatus { None, Initializing, Tracking, LostTracking, NotTracking, FatalError }
+
+    public enum TrackingState { Tracking, Paused, Stopped }
+
+    public enum ApkAvailabilityStatus
+    {
+        UnknownError, UnknownChecking, UnknownTimedOut, UnsupportedDeviceNotCapable, SupportedNotInstalled, SupportedApkTooOld,
+        SupportedInstalled
+    }
+
+    public enum ApkInstallationStatus { Uninitialized, Requested, Success, Error, ErrorDeviceNotCompatible, ErrorUserDeclined }
+
+    public enum TrackableQueryFilter { All, New, Updated }
+
+    [Flags]
+    public enum TrackableHitFlags
+    {
+        None = 0, PlaneWithinPolygon = 1, PlaneWithinBounds = 2, PlaneWithinInfinity = 4, FeaturePoint = 8,
+        Default = PlaneWithinPolygon | FeaturePoint
+    }
+
+    public class AsyncTask<T>
+    {
+        private readonly List<Action<T>> actions = new List<Action<T>>();
+
+        public bool IsComplete { get; private set; }
+        public T Result { get; private set; }
+
+        // Completes on the main thread during the next frame with the answer `result` gives then.
+        internal AsyncTask(Func<T> result)
+        {
+            Engine.RunOnMainThread(() => Complete(result()));
+        }
+
+        internal void Complete(T result)
+        {
+            Result = result;
+            IsComplete = true;
+            var pending = actions.ToArray();
+            actions.Clear();
+            foreach (var action in pending)
+            {
+                action(result);
+            }
+        }
+
+        public AsyncTask<T> ThenAction(Action<T> action)
+        {
+            if (IsComplete)
+            {
+                action(Result);
+            }
+            else
+            {
+                actions.Add(action);
+            }
+            return this;
+        }
+    }
+
+    public static class Session
+    {
+        public static SessionStatus Status
+        {
+            get
+            {
+                if (Phone.FatalError)
+                {
+                    return SessionStatus.FatalError;
+                }
+                if (Phone.Sessions.Count == 0)
+                {
+                    return SessionStatus.None;
+                }
+                return Phone.Tracking ? SessionStatus.Tracking : SessionStatus.NotTracking;
+            }
+        }
+
+        // All: the planes ARCore still knows (not stopped or merged); New: those no earlier frame's New query returned.
+        public static void GetTrackables<T>(List<T> trackables, TrackableQueryFilter filter = TrackableQueryFilter.All) where T : Trackable
+        {
+            trackables.Clear();
+            foreach (var plane in Phone.Planes)
+            {
+                if (plane.stopped || plane.SubsumedBy != null)
+                {
+                    continue;
+                }
+                if (filter == TrackableQueryFilter.New)
+                {
+                    if (plane.newFrame < 0)
+                    {
+                        plane.newFrame = Time.frameCount;
+                    }
+                    if (plane.newFrame != Time.frameCount)
+                    {
+                        continue;
+                    }
+                }
+                if (plane is T t)
+                {
+                    trackables.Add(t);
+                }
+            }
+        }
+
+        public static AsyncTask<ApkAvailabilityStatus> CheckApkAvailability()
+        {
+            return new AsyncTask<ApkAvailabilityStatus>(() => Phone.ApkStatus);
+        }
+
+        public static AsyncTask<ApkInstallationStatus> RequestApkInstallation(bool userRequested)
+        {
+            Phone.InstallRequests++;
+            return new AsyncTask<ApkInstallationStatus>(() =>
+            {
+                var answer = Phone.InstallAnswer;
+                if (answer == ApkInstallationStatus.Success)
+                {
+                    Phone.ApkStatus = ApkAvailabilityStatus.SupportedInstalled;
+                }
+                return answer;
+            });
+        }
+    }
+
+    public struct TrackableHit
+    {
+        public Pose Pose { get; internal set; }
+        public float Distance { get; internal set; }
+        public TrackableHitFlags Flags { get; internal set; }
+        public Trackable Trackable { get; internal set; }
+    }
+
+    public static class Frame
+    {
+        // Any screen point hits the first tracked plane at its centre pose (the camera is at the origin).
+        public static bool Raycast(float x, float y, TrackableHitFlags filter, out TrackableHit hitResult)
+        {
+            hitResult = new TrackableHit();
+            var planeFlags = filter & (TrackableHitFlags.PlaneWithinPolygon | TrackableHitFlags.PlaneWithinBounds | TrackableHitFlags.PlaneWithinInfinity);
+            foreach (var plane in Phone.Planes)
+            {
+                if (planeFlags != TrackableHitFlags.None && plane.SubsumedBy == null && plane.TrackingState == TrackingState.Tracking)
+                {
+                    var pose = plane.CenterPose;
+                    hitResult = new TrackableHit { Pose = pose, Distance = pose.position.magnitude, Flags = planeFlags, Trackable = plane };
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+
+    public class ARCoreSession : MonoBehaviour
+    {
+        internal override void OnEngineEnable()
+        {
+            Phone.Sessions.Add(this);
+        }
+
+        internal override void OnEngineDisable()
+        {
+            Phone.Sessions.Remove(this);
+        }
+    }
+
+    public class ARCoreBackgroundRenderer : MonoBehaviour
+    {
+    }
+
+    // Host API: the phone's ARCore state and the world it sees.
+    public static class Phone
+    {
+        public static ApkAvailabilityStatus ApkStatus;
+        public static ApkInstallationStatus InstallAnswer;
+        public static int InstallRequests;
+        public static bool Tracking;
+        public static bool FatalError;
+        internal static readonly List<DetectedPlane> Planes = new List<DetectedPlane>();
+        internal static readonly HashSet<ARCoreSession> Sessions = new HashSet<ARCoreSession>();
+
+        static Phone()
+        {
+            Reset();
+            Engine.Resetting += Reset;
+        }
+
+        private static void Reset()
+        {
+            ApkStatus = ApkAvailabilityStatus.SupportedInstalled;
+            InstallAnswer = ApkInstallationStatus.Success;
+            InstallRequests = 0;
+            Tracking = true;
+            FatalError = false;
+            Planes.Clear();
+            Sessions.Clear();
+        }
+
+        // A tracked horizontal square plane of side 2 * halfSize around center.
+        public static DetectedPlane AddPlane(Vector3 center, float halfSize)
+        {
+            var plane = new DetectedPlane(new Pose(center, Quaternion.identity));
+            plane.SetBoundary(new List<Vector3>
+            {
+                center + new Vector3(-halfSize, 0, -halfSize), center + new Vector3(-halfSize, 0, halfSize),
+                center + new Vector3(halfSize, 0, halfSize), center + new Vector3(halfSize, 0, -halfSize)
+            });
+            Planes.Add(plane);
+            return plane;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+// Host API of the TouchScript stand-in (the example and tests call it; it plays the touch screen):
+//   Touches.Tap(target, screenPosition) -> bool: every active TouchLayer, in registration order, is asked for a hit; the
+//     first Hit gives the target (Discard: nothing is hit), else the named target (null = the camera view: nothing).
+//     The active TapGesture on it or its nearest parent gets ScreenPosition and fires Tapped, then OnTap.
+//   Touches.Drag(target, start, dx) -> bool: the target is found the same way; its (or its nearest parent's)
+//     ScreenTransformGesture gets TransformStarted, ten Transformed steps moving ScreenPosition.x to start.x + dx,
+//     then TransformCompleted.
+// Both return whether a gesture was found.
+using TouchScript.Gestures;
+using TouchScript.Gestures.TransformGestures;
+using TouchScript.Hit;
+using TouchScript.Layers;
+using TouchScript.Pointers;
+using UnityEngine;
+
+namespace TouchScript
+{
+    public static class Touches
+    {
+        public static bool Tap(GameObject target, Vector2 screenPosition)
+        {
+            TapGesture gesture = Find<TapGesture>(Resolve(target, screenPosition));
+            if (gesture == null)
+            {
+                return false;
+            }
+            gesture.ScreenPosition = screenPosition;
+            gesture.Fire();
+            return true;
+        }
+
+        public static bool Drag(GameObject target, Vector2 start, float dx)
+        {
+            ScreenTransformGesture gesture = Find<ScreenTransformGesture>(Resolve(target, start));
+            if (gesture == null)
+            {
+                return false;
+            }
+            gesture.ScreenPosition = start;
+            gesture.Raise(0);
+            for (int i = 1; i <= 10; i++)
+            {
+                gesture.ScreenPosition = new Vector2(start.x + dx * i / 10f, start.y);
+                gesture.Raise(1);
+            }
+            gesture.Raise(2);
+            return true;
+        }
+
+        static GameObject Resolve(GameObject target, Vector2 position)
+        {
+            var pointer = new Pointer(position);
+            foreach (TouchLayer layer in TouchLayer.All.ToArray())
+            {
+                if (layer == null || !layer.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                HitResult result = layer.Hit(pointer, out HitData hit);
+                if (result == HitResult.Discard)
+                {
+                    return null;
+                }
+                if (result == HitResult.Hit && hit.Target != null)
+                {
+                    return hit.Target.gameObject;
+                }
+            }
+            return target;
+        }
+
+        static T Find<T>(GameObject target) where T : Gesture
+        {
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                foreach (T gesture in t.GetComponents<T>())
+                {
+                    if (gesture.isActiveAndEnabled)
+                    {
+                        return gesture;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}
