@@ -31,6 +31,7 @@ namespace SpacecraftAR.Example
                         return 2;
                 }
             }
+            Engine.RealTime = true;
             Scene.Build();
             Engine.RunSeconds(0.5f);
             string line;

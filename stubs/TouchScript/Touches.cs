@@ -5,7 +5,7 @@
 //   Touches.Drag(target, start, dx) -> bool: the target is found the same way; its (or its nearest parent's)
 //     ScreenTransformGesture gets TransformStarted, ten Transformed steps moving ScreenPosition.x to start.x + dx,
 //     then TransformCompleted.
-// Both return whether a gesture was found.
+// Both return whether a gesture was found. A handler's exception is logged, as the Unity player does.
 using TouchScript.Gestures;
 using TouchScript.Gestures.TransformGestures;
 using TouchScript.Hit;
@@ -25,7 +25,7 @@ namespace TouchScript
                 return false;
             }
             gesture.ScreenPosition = screenPosition;
-            gesture.Fire();
+            Engine.Guard(gesture.Fire);
             return true;
         }
 
@@ -37,13 +37,13 @@ namespace TouchScript
                 return false;
             }
             gesture.ScreenPosition = start;
-            gesture.Raise(0);
+            Engine.Guard(() => gesture.Raise(0));
             for (int i = 1; i <= 10; i++)
             {
                 gesture.ScreenPosition = new Vector2(start.x + dx * i / 10f, start.y);
-                gesture.Raise(1);
+                Engine.Guard(() => gesture.Raise(1));
             }
-            gesture.Raise(2);
+            Engine.Guard(() => gesture.Raise(2));
             return true;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's uGUI ScrollRect, AspectRatioFitter and CanvasScaler (UnityEngine.UI): they hold their settings;
-// ScrollRect's normalizedPosition setter raises onValueChanged. No layout is computed.
+// ScrollRect's normalizedPosition setter raises onValueChanged when the position moves. No layout is computed.
 using System;
 using UnityEngine.Events;
 
@@ -31,7 +31,14 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get { return position; }
-            set { position = value; m_OnValueChanged.Invoke(value); }
+            set
+            {
+                if (position != value)
+                {
+                    position = value;
+                    m_OnValueChanged.Invoke(value);
+                }
+            }
         }
 
         public float verticalNormalizedPosition

@@ -3,7 +3,8 @@
 //   rebuild, end-of-frame coroutines, then destroys; Time advances by Engine.DeltaTime each frame.
 //   Engine.RunFrames(n) / RunSeconds(s) run frames until the app quits; PressKey(key) and TypeString(text) feed
 //   Input for the next frame; SendFocus(bool) sends OnApplicationFocus; QuitRequested tells that Application.Quit
-//   ran; Reset() destroys the whole world and clears every stand-in's state between tests.
+//   ran; Reset() destroys the whole world and clears every stand-in's state between tests. RealTime paces frames to
+//   the clock, as a phone plays them, so that network and file answers arrive in the frames they would.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -37,6 +38,8 @@ namespace UnityEngine
         internal static event Action Quitting;
 
         public static bool QuitRequested { get; private set; }
+        public static bool RealTime;
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
         // Exceptions thrown by the app's messages and coroutines; Unity logs them and goes on, and so does this.
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -57,6 +60,11 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            if (RealTime)
+            {
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(DeltaTime * 1000 - clock.ElapsedMilliseconds)));
+            }
+            clock.Restart();
             frameCount++;
             time += DeltaTime;
             keysDown.Clear();
