@@ -34,7 +34,9 @@ namespace SpacecraftAR.Tests
             var copy = Path.Combine(Folder, "server");
             foreach (var file in Directory.GetFiles(Server, "*", SearchOption.AllDirectories))
             {
-                Write(Path.Combine(copy, Path.GetRelativePath(Server, file)), File.ReadAllText(file));
+                var target = Path.Combine(copy, Path.GetRelativePath(Server, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
             }
             File.WriteAllText(Path.Combine(copy, "SCARConfig.json"), Config(from, to));
             Environment.SetEnvironmentVariable("WWW_REWRITE", "https://vehicles.example/server/SCAR=" + copy);
