@@ -21,13 +21,19 @@ namespace SpacecraftAR.Example
                         Phone.ApkStatus = Enum.Parse<ApkAvailabilityStatus>(args[i + 1]);
                         break;
                     case "--camera":
-                        AndroidRuntimePermissions.SetPhoneState("android.permission.CAMERA", args[i + 1] == "granted", args[i + 1] == "granted");
+                        AndroidRuntimePermissions.SetPhoneState("android.permission.CAMERA", args[i + 1] == "granted", args[i + 1] != "denied");
+                        break;
+                    case "--install":
+                        Phone.InstallAnswer = Enum.Parse<ApkInstallationStatus>(args[i + 1]);
+                        break;
+                    case "--platform":
+                        Application.platform = Enum.Parse<RuntimePlatform>(args[i + 1]);
                         break;
                     case "--language":
                         Application.systemLanguage = Enum.Parse<SystemLanguage>(args[i + 1]);
                         break;
                     default:
-                        Console.Error.WriteLine("options: --arcore <ApkAvailabilityStatus> --camera granted|denied --language English|ChineseSimplified");
+                        Console.Error.WriteLine("options: --arcore <ApkAvailabilityStatus> --camera granted|ask|denied --install <ApkInstallationStatus> --platform <RuntimePlatform> --language English|ChineseSimplified");
                         return 2;
                 }
             }

@@ -40,6 +40,10 @@ namespace GoogleARCore
             Engine.RunOnMainThread(() => Complete(result()));
         }
 
+        internal AsyncTask()
+        {
+        }
+
         internal void Complete(T result)
         {
             Result = result;
@@ -117,18 +121,32 @@ namespace GoogleARCore
             return new AsyncTask<ApkAvailabilityStatus>(() => Phone.ApkStatus);
         }
 
+        // The install leaves the app for the Play Store; the phone's InstallAnswer comes when the app has focus again.
         public static AsyncTask<ApkInstallationStatus> RequestApkInstallation(bool userRequested)
         {
             Phone.InstallRequests++;
-            return new AsyncTask<ApkInstallationStatus>(() =>
+            Debug.Log("ARCore install requested: " + Phone.InstallRequests);
+            var installer = new GameObject("ARCoreInstall").AddComponent<Installer>();
+            Engine.SendFocus(false);
+            return installer.Task;
+        }
+
+        private class Installer : MonoBehaviour
+        {
+            public readonly AsyncTask<ApkInstallationStatus> Task = new AsyncTask<ApkInstallationStatus>();
+
+            private void OnApplicationFocus(bool focused)
             {
-                var answer = Phone.InstallAnswer;
-                if (answer == ApkInstallationStatus.Success)
+                if (focused && !Task.IsComplete)
                 {
-                    Phone.ApkStatus = ApkAvailabilityStatus.SupportedInstalled;
+                    if (Phone.InstallAnswer == ApkInstallationStatus.Success)
+                    {
+                        Phone.ApkStatus = ApkAvailabilityStatus.SupportedInstalled;
+                    }
+                    Destroy(gameObject);
+                    Task.Complete(Phone.InstallAnswer);
                 }
-                return answer;
-            });
+            }
         }
     }
 
