@@ -58,9 +58,7 @@ namespace SpacecraftAR
             if (Debug.isDebugBuild && dictionary.ContainsKey(key))
                 Debug.LogWarning("Overwriting key '" + key + "' with a new value.");
             
-            // Add throws on a duplicate key, so the warning above is followed by an
-            // ArgumentException, and the existing value is not overwritten.
-            dictionary.Add(key, value);
+            dictionary[key] = value;
         }
 
         private Dictionary<string, string> LocalizationDictionaryForLanguage(SystemLanguage language)
@@ -80,7 +78,6 @@ namespace SpacecraftAR
                 if (Debug.isDebugBuild && dictionary.ContainsKey(item.key))
                     Debug.LogWarning("Overwriting key '" + item.key + "' with a new value.");
                 
-                // The indexer replaces duplicates, unlike AddLocalizationItem.
                 dictionary[item.key] = item.val;
             }
         }
