@@ -20,6 +20,7 @@ namespace SpacecraftAR.Tests
             Assert.Contains("Carousel Item (0)/Text/Description: 探索红色星球", screen);
             Assert.Contains("SelectMissionView/Navbar/InfoButton/Label: 信息", screen);
             Assert.Same(Scene.ChineseFont, Player.Find("InfoButton/Label").GetComponent<Text>().font);
+            Assert.Contains("Carousel Item (2)/Text/Description: 飞向木星和土星，探访遥远的外行星及卫星和光\\n环，揭开太阳系边缘的秘密", Play("tap RightArrow"));
 
             Play("tap InfoButton");
             var content = View("AppInfoView").transform.Find("Scroll/Content/List").GetChild(1).Find("Content").GetComponent<Text>();
