@@ -32,15 +32,9 @@ namespace TouchScript.Hit
         public HitData(Transform target, TouchScript.Layers.TouchLayer layer, bool screenSpace = false)
         {
             Target = target;
-            Layer = layer;
-            ScreenSpace = screenSpace;
         }
 
         public Transform Target { get; }
-
-        public TouchScript.Layers.TouchLayer Layer { get; }
-
-        public bool ScreenSpace { get; }
     }
 }
 

@@ -188,7 +188,6 @@ namespace UnityEngine.UI
 
         public int currentVertCount => verts.Count;
 
-        public int currentIndexCount => indices.Count;
 
         public void Clear()
         {

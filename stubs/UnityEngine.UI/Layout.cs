@@ -40,12 +40,6 @@ namespace UnityEngine.UI
                 }
             }
         }
-
-        public float verticalNormalizedPosition
-        {
-            get { return position.y; }
-            set { normalizedPosition = new Vector2(position.x, value); }
-        }
     }
 
     public class AspectRatioFitter : MonoBehaviour

@@ -72,7 +72,6 @@ namespace UnityEngine
         Vector3[] verts = new Vector3[0];
         Color[] cols = new Color[0];
         readonly Dictionary<int, int[]> indices = new Dictionary<int, int[]>();
-        readonly Dictionary<int, MeshTopology> topologies = new Dictionary<int, MeshTopology>();
 
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } }
         public Color[] colors { get { return (Color[])cols.Clone(); } }
@@ -82,7 +81,6 @@ namespace UnityEngine
             verts = new Vector3[0];
             cols = new Color[0];
             indices.Clear();
-            topologies.Clear();
         }
 
         // As in Unity, vertices that indices would overrun, indices out of range and colors of the wrong count are refused.
@@ -113,7 +111,6 @@ namespace UnityEngine
                 }
             }
             indices[submesh] = (int[])inIndices.Clone();
-            topologies[submesh] = topology;
         }
 
         public void SetColors(List<Color> inColors)
@@ -127,7 +124,6 @@ namespace UnityEngine
         }
 
         public int[] GetIndices(int submesh) { return indices.TryGetValue(submesh, out int[] i) ? (int[])i.Clone() : new int[0]; }
-        public MeshTopology GetTopology(int submesh) { return topologies.TryGetValue(submesh, out MeshTopology t) ? t : MeshTopology.Triangles; }
     }
 
     public class MeshFilter : Component
@@ -184,10 +180,8 @@ namespace UnityEngine
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Math.Clamp(value, 0f, 1f); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 }

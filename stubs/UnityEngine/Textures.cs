@@ -41,7 +41,6 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
         // For the host: how often the screen was read into it and applied.
         public int readPixelsCount { get; private set; }
-        public int applyCount { get; private set; }
 
         // Takes the size from a PNG's IHDR chunk; other data is refused and the texture keeps its size.
         public bool LoadImage(byte[] data)
@@ -60,7 +59,7 @@ namespace UnityEngine
         // The screen here is blank: nothing to copy.
         public void ReadPixels(Rect source, int destX, int destY) => readPixelsCount++;
 
-        public void Apply() => applyCount++;
+        public void Apply() { }
 
         public byte[] EncodeToPNG()
         {
