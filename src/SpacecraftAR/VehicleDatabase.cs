@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
-using AndroidRuntimePermissionsNamespace;
 using Firebase.Database;
 using GoogleARCore;
 using GoogleARCore.CrossPlatform;
@@ -301,7 +300,8 @@ namespace SpacecraftAR
         }
 
         /// <summary>
-        /// Runs the action on the main thread once the task completes (at once when it already has).
+        /// Runs the action on the main thread, where it is called, once the task completes (at once when it
+        /// already has); Unity's synchronization context brings a later completion back to that thread.
         /// </summary>
         private static void OnMainThread<T>(Task<T> task, System.Action<Task<T>> action)
         {
@@ -311,7 +311,7 @@ namespace SpacecraftAR
             }
             else
             {
-                task.ContinueWith(t => MainThreadDispatcher.ExecuteOnMainThread(() => action(t)));
+                task.ContinueWith(action, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
         #endregion
