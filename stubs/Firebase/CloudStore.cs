@@ -73,11 +73,14 @@ namespace Firebase
             {
                 foreach (var pair in o.ToList())
                 {
-                    o.Remove(pair.Key);
                     var child = Normalize(pair.Value);
-                    if (child != null)
+                    if (child != pair.Value)
                     {
-                        o[pair.Key] = child;
+                        o.Remove(pair.Key);
+                        if (child != null)
+                        {
+                            o[pair.Key] = child;
+                        }
                     }
                 }
                 return o.Count == 0 ? null : o;
