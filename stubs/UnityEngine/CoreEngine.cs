@@ -45,6 +45,14 @@ namespace UnityEngine
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
         public static void RunOnMainThread(Action action) => mainThreadQueue.Enqueue(action);
+
+        // As in the Unity player, the main thread's SynchronizationContext posts work to the next frame.
+        private static readonly MainThreadContext mainThreadContext = new MainThreadContext();
+
+        private sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => RunOnMainThread(() => d(state));
+        }
         public static void PressKey(KeyCode key) => pendingKeys.Add(key);
         public static void TypeString(string text) => pendingString += text;
 
@@ -60,6 +68,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             if (RealTime)
             {
                 System.Threading.Thread.Sleep(Math.Max(0, (int)(DeltaTime * 1000 - clock.ElapsedMilliseconds)));
@@ -166,6 +175,7 @@ namespace UnityEngine
             Application.systemLanguage = SystemLanguage.English;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Debug.Lines.Clear();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             Guard(() => Resetting?.Invoke());
         }
 
