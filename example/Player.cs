@@ -45,7 +45,7 @@ namespace SpacecraftAR.Example
                     Find(scroll[0]).GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, Number(scroll[1]));
                     break;
                 case "type":
-                    TouchScreenKeyboard.HostType(rest);
+                    TouchScreenKeyboard.HostType(rest.Replace("\\b", "\b"));
                     break;
                 case "back":
                     Engine.PressKey(KeyCode.Escape);
