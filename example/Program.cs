@@ -59,6 +59,11 @@ namespace SpacecraftAR.Example
             {
                 Console.WriteLine("(the app quit)");
             }
+            else
+            {
+                // The user closes the player: the app gets its quit messages as on a phone.
+                Application.Quit();
+            }
             return 0;
         }
     }

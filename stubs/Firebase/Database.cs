@@ -282,7 +282,6 @@ namespace Firebase.Database
         public DatabaseReference Reference { get; private set; }
         public string Key { get { return Reference.Key; } }
         public bool Exists { get { return node != null; } }
-        public bool HasChildren { get { return ChildrenCount > 0; } }
         public long ChildrenCount { get { return node is JsonObject obj ? obj.Count : 0; } }
 
         public IEnumerable<DataSnapshot> Children
