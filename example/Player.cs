@@ -23,17 +23,19 @@ namespace SpacecraftAR.Example
         public static bool Run(string line)
         {
             var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var command = words.Length == 0 ? string.Empty : words[0];
             var rest = words.Length > 1 ? words[1] : string.Empty;
-            switch (words.Length == 0 ? string.Empty : words[0])
+            var target = rest.Split(' ')[0];
+            if ((command == "tap" || command == "drag" || command == "scroll") && target != "camera" && Find(target) == null)
+            {
+                Console.WriteLine("nothing named " + target + " is on the screen");
+                return true;
+            }
+            switch (command)
             {
                 case "tap":
                     var tap = rest.Split(' ');
                     var at = tap.Length == 3 ? new Vector2(Number(tap[1]), Number(tap[2])) : Centre;
-                    if (tap[0] != "camera" && Find(tap[0]) == null)
-                    {
-                        Console.WriteLine("nothing named " + tap[0] + " is on the screen");
-                        return true;
-                    }
                     Touches.Tap(tap[0] == "camera" ? null : Find(tap[0]), at);
                     break;
                 case "drag":

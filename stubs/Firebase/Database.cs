@@ -125,7 +125,7 @@ namespace Firebase.Database
                 }
                 else
                 {
-                    watchers.RemoveAll(w => w.Reference.Path == reference.Path && w.Handler == handler);
+                    watchers.RemoveAll(w => w.Reference.Path.SequenceEqual(reference.Path) && w.Handler == handler);
                 }
             }
         }
@@ -186,14 +186,7 @@ namespace Firebase.Database
                 }
                 w.Fired = true;
                 w.Last = json;
-                try
-                {
-                    w.Handler(w.Reference, new ValueChangedEventArgs(new DataSnapshot(w.Reference, node)));
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
+                Engine.Guard(() => w.Handler(w.Reference, new ValueChangedEventArgs(new DataSnapshot(w.Reference, node))));
             }
         }
     }

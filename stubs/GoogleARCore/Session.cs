@@ -153,8 +153,6 @@ namespace GoogleARCore
     public struct TrackableHit
     {
         public Pose Pose { get; internal set; }
-        public float Distance { get; internal set; }
-        public TrackableHitFlags Flags { get; internal set; }
         public Trackable Trackable { get; internal set; }
     }
 
@@ -170,7 +168,7 @@ namespace GoogleARCore
                 if (planeFlags != TrackableHitFlags.None && plane.SubsumedBy == null && plane.TrackingState == TrackingState.Tracking)
                 {
                     var pose = plane.CenterPose;
-                    hitResult = new TrackableHit { Pose = pose, Distance = pose.position.magnitude, Flags = planeFlags, Trackable = plane };
+                    hitResult = new TrackableHit { Pose = pose, Trackable = plane };
                     return true;
                 }
             }

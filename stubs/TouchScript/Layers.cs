@@ -1,6 +1,5 @@
-// Stand-in for TouchScript's hit testing: TouchScript.Layers.TouchLayer (registered at Awake, asked in that order),
+// Stand-in for TouchScript's hit testing: TouchScript.Layers.TouchLayer (the host's touches ask the active ones in scene order),
 // TouchScript.Hit.HitData/HitResult and TouchScript.Pointers.IPointer with a plain Pointer.
-using System.Collections.Generic;
 using TouchScript.Hit;
 using TouchScript.Pointers;
 using UnityEngine;
@@ -9,17 +8,10 @@ namespace TouchScript.Pointers
 {
     public interface IPointer
     {
-        Vector2 Position { get; }
     }
 
     public class Pointer : IPointer
     {
-        public Pointer(Vector2 position)
-        {
-            Position = position;
-        }
-
-        public Vector2 Position { get; set; }
     }
 }
 
@@ -42,27 +34,10 @@ namespace TouchScript.Layers
 {
     public class TouchLayer : MonoBehaviour
     {
-        internal static readonly List<TouchLayer> All = new List<TouchLayer>();
-
         public string Name;
-
-        static TouchLayer()
-        {
-            Engine.Resetting += All.Clear;
-        }
 
         protected virtual void Awake()
         {
-            if (!All.Contains(this))
-            {
-                All.Add(this);
-            }
-        }
-
-        protected internal override void OnEngineDestroy()
-        {
-            All.Remove(this);
-            base.OnEngineDestroy();
         }
 
         public virtual HitResult Hit(IPointer pointer, out HitData hit)

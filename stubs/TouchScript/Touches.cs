@@ -1,11 +1,12 @@
 // Host API of the TouchScript stand-in (the example and tests call it; it plays the touch screen):
-//   Touches.Tap(target, screenPosition) -> bool: every active TouchLayer, in registration order, is asked for a hit; the
+//   Touches.Tap(target, screenPosition) -> bool: every active TouchLayer, in scene order, is asked for a hit; the
 //     first Hit gives the target (Discard: nothing is hit), else the named target (null = the camera view: nothing).
 //     The active TapGesture on it or its nearest parent gets ScreenPosition and fires Tapped, then OnTap.
 //   Touches.Drag(target, start, dx) -> bool: the target is found the same way; its (or its nearest parent's)
 //     ScreenTransformGesture gets TransformStarted, ten Transformed steps moving ScreenPosition.x to start.x + dx,
 //     then TransformCompleted.
 // Both return whether a gesture was found. A handler's exception is logged, as the Unity player does.
+using System.Linq;
 using TouchScript.Gestures;
 using TouchScript.Gestures.TransformGestures;
 using TouchScript.Hit;
@@ -49,10 +50,10 @@ namespace TouchScript
 
         static GameObject Resolve(GameObject target, Vector2 position)
         {
-            var pointer = new Pointer(position);
-            foreach (TouchLayer layer in TouchLayer.All.ToArray())
+            var pointer = new Pointer();
+            foreach (TouchLayer layer in Engine.LiveComponents().OfType<TouchLayer>().ToList())
             {
-                if (layer == null || !layer.isActiveAndEnabled)
+                if (!layer.isActiveAndEnabled)
                 {
                     continue;
                 }

@@ -195,11 +195,6 @@ namespace UnityEngine.UI
             indices.Clear();
         }
 
-        public void AddVert(UIVertex v)
-        {
-            verts.Add(v);
-        }
-
         public void AddVert(Vector3 position, Color color, Vector2 uv0)
         {
             verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });

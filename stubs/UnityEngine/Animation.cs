@@ -18,14 +18,6 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public AnimatorStateInfo(int shortNameHash, float length)
-        {
-            this.shortNameHash = shortNameHash;
-            this.length = length;
-        }
-
-        public int shortNameHash { get; }
-        public float length { get; }
     }
 
     public class Animator : Behaviour
@@ -40,7 +32,6 @@ namespace UnityEngine
 
         [NonSerialized] private float elapsed;
 
-        public static int StringToHash(string name) { return Shader.PropertyToID(name); }
 
         public void SetTrigger(string name)
         {
@@ -53,7 +44,7 @@ namespace UnityEngine
             ExitState();
             CurrentState = name;
             elapsed = 0f;
-            var info = new AnimatorStateInfo(StringToHash(name), stateLength);
+            var info = new AnimatorStateInfo();
             foreach (var b in behaviours)
             {
                 if (b != null) b.OnStateEnter(this, info, 0);
@@ -66,7 +57,7 @@ namespace UnityEngine
             {
                 return;
             }
-            var info = new AnimatorStateInfo(StringToHash(CurrentState), stateLength);
+            var info = new AnimatorStateInfo();
             CurrentState = null;
             foreach (var b in behaviours)
             {

@@ -524,9 +524,14 @@ namespace UnityEngine
             return clone;
         }
 
+        // Unity's rule for the app's fields (public or [SerializeField], of a type it serializes); a stand-in's fields all copy.
         private static bool Serialized(FieldInfo f, bool stubType) =>
             !f.IsStatic && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute)) &&
-            (stubType || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
+            (stubType || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)));
+
+        private static bool Serializable(Type type) =>
+            type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || type.IsDefined(typeof(SerializableAttribute), false) ||
+            (type.IsArray && Serializable(type.GetElementType())) || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Serializable(type.GetGenericArguments()[0]));
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
         {

@@ -41,16 +41,10 @@ namespace UnityEngine
 
         public struct VelocityOverLifetimeModule
         {
-            readonly ParticleSystem ps;
-
-            internal VelocityOverLifetimeModule(ParticleSystem ps) { this.ps = ps; }
         }
 
         public struct EmissionModule
         {
-            readonly ParticleSystem ps;
-
-            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
         }
 
         [SerializeField] private MinMaxGradient startColor = new MinMaxGradient(new Color(1f, 1f, 1f, 1f));
@@ -59,8 +53,8 @@ namespace UnityEngine
         [NonSerialized] private readonly List<Particle> particles = new List<Particle>();
 
         public MainModule main { get { return new MainModule(this); } }
-        public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(); } }
+        public EmissionModule emission { get { return new EmissionModule(); } }
         public int particleCount { get { return particles.Count; } }
 
         public int GetParticles(Particle[] buffer)

@@ -1,22 +1,21 @@
 // Stand-in for Unity's value types: Vector2, Vector3, Quaternion, Color, Rect, Mathf and Random (plain float math).
 using System;
 using System.Globalization;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
     [Serializable]
     public struct Vector2 : IEquatable<Vector2>
     {
-        [JsonInclude] public float x, y;
+        public float x, y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
-        [JsonIgnore] public float sqrMagnitude => x * x + y * y;
-        [JsonIgnore] public float magnitude => MathF.Sqrt(sqrMagnitude);
-        [JsonIgnore] public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        public float sqrMagnitude => x * x + y * y;
+        public float magnitude => MathF.Sqrt(sqrMagnitude);
+        public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -38,16 +37,16 @@ namespace UnityEngine
     [Serializable]
     public struct Vector3 : IEquatable<Vector3>
     {
-        [JsonInclude] public float x, y, z;
+        public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 right => new Vector3(1, 0, 0);
-        [JsonIgnore] public float sqrMagnitude => x * x + y * y + z * z;
-        [JsonIgnore] public float magnitude => MathF.Sqrt(sqrMagnitude);
-        [JsonIgnore] public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        public float sqrMagnitude => x * x + y * y + z * z;
+        public float magnitude => MathF.Sqrt(sqrMagnitude);
+        public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -68,7 +67,7 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        [JsonInclude] public float x, y, z, w;
+        public float x, y, z, w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
@@ -96,7 +95,7 @@ namespace UnityEngine
     [Serializable]
     public struct Color : IEquatable<Color>
     {
-        [JsonInclude] public float r, g, b, a;
+        public float r, g, b, a;
 
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
@@ -121,7 +120,7 @@ namespace UnityEngine
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {
-        [JsonInclude] public float x, y, width, height;
+        public float x, y, width, height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 

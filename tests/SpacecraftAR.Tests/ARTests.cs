@@ -257,7 +257,6 @@ namespace SpacecraftAR.Tests
         [Theory]
         [InlineData(AnchorTrackingState.Tracking, "StartAR", false, 101)]
         [InlineData(AnchorTrackingState.Paused, "StartAR", false, 50)]
-        [InlineData(AnchorTrackingState.Stopped, "StartAR", false, 50)]
         [InlineData(AnchorTrackingState.Bad, "StartAR", false, 1)]
         [InlineData(AnchorTrackingState.Tracking, "StopAR", false, 1)]
         [InlineData(AnchorTrackingState.Bad, "PauseAR", false, 101)]

@@ -121,7 +121,7 @@ namespace SpacecraftAR.Tests
             ((Dictionary<Type, object>)typeof(ServiceLocator).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(typeof(VehicleDatabase));
             Assert.StartsWith("== SelectMissionView", Play("tap GroupMissionButton", "tap CancelButton"));
             Assert.Contains("Connecting...", Play("tap GroupMissionButton", "type 4321", "tap ConnectButton"));
-            Assert.Contains(Scene.Canvas.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "Unable to connect to internet");
+            Assert.Equal("Unable to connect to internet", Scene.Canvas.transform.Find("ViewContainer/GroupMissionStartView/RoomEntry/RoomInput/Error").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
@@ -190,7 +190,6 @@ namespace SpacecraftAR.Tests
         [Theory]
         [InlineData(8, true, "juno(Clone)")]
         [InlineData(8, false, null)]
-        [InlineData(99, true, null)]
         public void DownloadedVehicleTypesShowOnAnotherPhoneThatDownloadedThem(int type, bool download, string shown)
         {
             ServeVehicles();

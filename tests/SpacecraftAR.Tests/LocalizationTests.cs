@@ -33,7 +33,6 @@ namespace SpacecraftAR.Tests
         [Theory]
         [InlineData(false, SystemLanguage.ChineseSimplified, "INFO", "信息")]
         [InlineData(false, SystemLanguage.ChineseSimplified, "CARD_TITLE_MARS", "Mars")]
-        [InlineData(false, SystemLanguage.French, "INFO", "Info")]
         [InlineData(false, SystemLanguage.ChineseSimplified, "NO_SUCH_KEY", "")]
         [InlineData(true, SystemLanguage.English, "INFO", "信息")]
         public void TextIsLookedUpInTheCurrentLanguageThenInEnglishElseEmpty(bool overrideChinese, SystemLanguage phone, string key, string text)

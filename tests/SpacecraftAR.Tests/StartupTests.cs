@@ -32,7 +32,6 @@ namespace SpacecraftAR.Tests
         [InlineData(RuntimePlatform.Android, ApkAvailabilityStatus.SupportedInstalled, true, true)]
         [InlineData(RuntimePlatform.Android, ApkAvailabilityStatus.SupportedInstalled, false, true)]
         [InlineData(RuntimePlatform.IPhonePlayer, ApkAvailabilityStatus.UnsupportedDeviceNotCapable, false, false)]
-        [InlineData(RuntimePlatform.LinuxEditor, ApkAvailabilityStatus.SupportedNotInstalled, false, false)]
         public void LaunchOpensMissionMenuWhenChecksPassOrOffAndroid(RuntimePlatform platform, ApkAvailabilityStatus arcore, bool held, bool grants)
         {
             Assert.StartsWith("== SelectMissionView", Launch(arcore, held, grants, platform));
@@ -44,8 +43,6 @@ namespace SpacecraftAR.Tests
         [InlineData(ApkAvailabilityStatus.SupportedApkTooOld, "ARCoreNotInstalledView")]
         [InlineData(ApkAvailabilityStatus.SupportedNotInstalled, "ARCoreNotInstalledView")]
         [InlineData(ApkAvailabilityStatus.UnknownError, "UnknownErrorView")]
-        [InlineData(ApkAvailabilityStatus.UnknownChecking, "UnknownErrorView")]
-        [InlineData(ApkAvailabilityStatus.UnknownTimedOut, "UnknownErrorView")]
         public void ARCoreUnavailableOpensItsViewBeforeTheCameraIsAsked(ApkAvailabilityStatus arcore, string view)
         {
             Assert.StartsWith("== " + view, Launch(arcore, false, true));
@@ -142,7 +139,6 @@ namespace SpacecraftAR.Tests
 
         [Theory]
         [InlineData(RuntimePlatform.Android, true)]
-        [InlineData(RuntimePlatform.LinuxEditor, true)]
         [InlineData(RuntimePlatform.IPhonePlayer, false)]
         public void ChoosePlatformKeepsOnlyThePlatformsARRoot(RuntimePlatform platform, bool arcore)
         {

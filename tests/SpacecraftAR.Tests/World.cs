@@ -29,6 +29,7 @@ namespace SpacecraftAR.Tests
             Environment.SetEnvironmentVariable("TEMPORARY_CACHE_PATH", Path.Combine(Folder, "cache"));
             Environment.SetEnvironmentVariable("CLOUD_STANDIN_DIR", Path.Combine(Folder, "cloud"));
             Environment.SetEnvironmentVariable("WWW_REWRITE", "https://vehicles.example/server/SCAR=" + Path.Combine(Folder, "offline"));
+            Environment.SetEnvironmentVariable("ANIMATION_SYNC_ROOM", null);
         }
 
         // The example's start: the whole scene, then half a second of frames.
@@ -55,11 +56,12 @@ namespace SpacecraftAR.Tests
         public void Dispose()
         {
             Engine.Reset();
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 Directory.Delete(Folder, true);
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
             }
         }
