@@ -36,6 +36,10 @@ namespace SpacecraftAR {
             image.material = newMaterial;
             material = newMaterial;
         }
+
+        private void OnEnable() {
+            StartCoroutine(FadeInCoroutine());
+        }
         
         /// <summary>
         /// Sets the two images of the menu background and how far they are mixed.

@@ -414,6 +414,12 @@ namespace SpacecraftAR
 
         // Runs after isIncludedInApp is set, so included vehicles return early inside it.
         vehicleUpdateCheck(vehicles[i]);
+
+        // A bundle saved in an earlier launch is added to VehicleDatabase, as a download does.
+        if (!foundMatch && CheckForBundle(vehicles[i].modelName.ToLower()) && ServiceLocator.LocateService<VehicleDatabase>() != null)
+        {
+          ServiceLocator.LocateService<VehicleDatabase>().addVehicleAssetToAssetMap(vehicles[i], Application.persistentDataPath + "/assetBundles/" + unityVersion + "/" + platformABDidectoryName + "/" + vehicles[i].modelName.ToLower() + ".unity3d");
+        }
       }
 
       yield return true;
@@ -531,9 +537,10 @@ namespace SpacecraftAR
           yield return fileWWW;
         }
         Debug.Log("Now writing to file: " + Application.persistentDataPath + directory + fileName);
-        // Bytes are written even when the request failed, so an error response can be cached as
-        // the file.
-        File.WriteAllBytes(Application.persistentDataPath + directory + fileName, fileWWW.bytes);
+        if (fileWWW.error == null)
+        {
+          File.WriteAllBytes(Application.persistentDataPath + directory + fileName, fileWWW.bytes);
+        }
       }
       yield return true;
     }

@@ -24,7 +24,7 @@ namespace SpacecraftAR
             return null;
         }
 
-        public static void RegisterService<T>(T service) where T : class, Service
+        public static void RegisterService<T>(T service) where T : Service
         {
             var type = typeof(T);
 

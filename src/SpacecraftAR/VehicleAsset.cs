@@ -284,10 +284,8 @@ namespace SpacecraftAR
         {
             if (_carouselDescription == null || _carouselDescription.Equals(string.Empty))
             {
-                // The description falls back to the CARD_TITLE_ key, which is the same key used
-                // for the name.
-                Debug.Log("Localized description for " + getCarouselName() + " : " + ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_TITLE_{0}", menuCardData.LocalizationKey)));
-                return (_carouselDescription = ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_TITLE_{0}", menuCardData.LocalizationKey)));
+                Debug.Log("Localized description for " + getCarouselName() + " : " + ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_SUBTITLE_{0}", menuCardData.LocalizationKey)));
+                return (_carouselDescription = ServiceLocator.LocateService<LocalizationService>().GetLocalizedText(string.Format("CARD_SUBTITLE_{0}", menuCardData.LocalizationKey)));
             }
             else
             {

@@ -108,11 +108,27 @@ namespace SpacecraftAR.Tests
         [Fact]
         public void MenuFileNamesOutsideTheirFolderAreNotWritten()
         {
-            Write(Saved("SCARConfig.json"), Config("\"menuImage\":\"juno_menu.png\"", "\"menuImage\":\"../../escape.png\"").Replace("\"juno\"", "\"../juno\""));
+            var server = Serve("\"menuImage\":\"juno_menu.png\"", "\"menuImage\":\"../escape.png\"");
+            File.WriteAllText(Path.Combine(server, "SCARConfig.json"), File.ReadAllText(Path.Combine(server, "SCARConfig.json")).Replace("\"juno\"", "\"../juno\""));
+            File.WriteAllText(Path.Combine(server, "escape.png"), "png");
+            File.WriteAllText(Path.Combine(server, "juno_en.json"), "{}");
             Start();
-            Assert.False(File.Exists(Path.Combine(Folder, "escape.png")));
+            Assert.False(File.Exists(Saved("escape.png")));
             Assert.False(File.Exists(Saved("juno_en.json")));
             Assert.True(File.Exists(Saved("images/juno_menu_dl.png")));
+        }
+
+        [Fact]
+        public void AnOfflineLaunchKeepsTheMenuFilesOfAnEarlierOnlineOne()
+        {
+            foreach (var file in Directory.GetFiles(Path.Combine(Server, "images")).Concat(Directory.GetFiles(Path.Combine(Server, "infoFiles"))))
+            {
+                Write(Saved(Path.GetRelativePath(Server, file)), File.ReadAllText(file));
+            }
+            var screen = Explorers(2);
+            Assert.Contains("Carousel Item (2)/Text/Name: Juno", screen);
+            Assert.Contains("BackButton/Label: Back", screen);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Server, "infoFiles/juno_en.json")), File.ReadAllBytes(Saved("infoFiles/juno_en.json")));
         }
 
         [Theory]

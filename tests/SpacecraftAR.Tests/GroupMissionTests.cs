@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -188,14 +189,21 @@ namespace SpacecraftAR.Tests
         }
 
         [Theory]
-        [InlineData(8, true, "juno(Clone)")]
-        [InlineData(8, false, null)]
-        public void DownloadedVehicleTypesShowOnAnotherPhoneThatDownloadedThem(int type, bool download, string shown)
+        [InlineData(8, "download", "juno(Clone)")]
+        [InlineData(8, "saved", "juno(Clone)")]
+        [InlineData(8, null, null)]
+        public void DownloadedVehicleTypesShowOnAnotherPhoneThatDownloadedThem(int type, string bundle, string shown)
         {
             ServeVehicles();
+            if (bundle == "saved")
+            {
+                var saved = Path.Combine(Folder, "persistent/assetBundles/unity2018_f2/android");
+                Directory.CreateDirectory(saved);
+                File.WriteAllText(Path.Combine(saved, "juno.unity3d"), "juno");
+            }
             Start();
             OtherVehicle("4321", type, new Vector3(1, -1, 2));
-            if (download)
+            if (bundle == "download")
             {
                 Play("drag Carousel -600", "drag Carousel -600", "tap Carousel", "drag Carousel -600", "drag Carousel -600", "tap Carousel", "wait 2", "back");
             }

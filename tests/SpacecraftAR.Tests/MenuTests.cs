@@ -48,6 +48,8 @@ namespace SpacecraftAR.Tests
             screen = Play("tap LeftArrow", "tap Carousel");
             Assert.StartsWith("== SelectVehicleView", screen);
             Assert.Contains("Carousel Item (0)/Text/Name: SMAP", screen);
+            Assert.Contains("Carousel Item (0)/Text/Description: Soil moisture satellite", screen);
+            Assert.Equal(1f, Player.ActiveView().GetComponentInChildren<MenuBackground>().GetComponent<RawImage>().material.GetFloat("_Fade"));
         }
 
         [Theory]
