@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using Firebase.Database;
@@ -76,26 +75,7 @@ namespace SpacecraftAR
         #region Rooms
         public void DoesRoomExist(string room, System.Action<bool> done)
         {
-            if (string.IsNullOrEmpty(room))
-            {
-                done(false);
-                return;
-            }
-
-            Task<DataSnapshot> task;
-            try
-            {
-                task = RoomReference(room).GetValueAsync();
-            }
-            catch (System.Exception e)
-            {
-                // An empty or invalid room code
-                Debug.LogWarning("Unable to look up room " + room + ": " + e.Message);
-                done(false);
-                return;
-            }
-
-            OnMainThread(task, t => done(!Failed(t) && t.Result.Exists));
+            OnMainThread(RoomReference(room).GetValueAsync(), t => done(!Failed(t) && t.Result.Exists));
         }
 
         public void ConnectToRandomRoom(MonoBehaviour host, System.Action<bool> done)
@@ -210,7 +190,7 @@ namespace SpacecraftAR
                         return;
                     }
 
-                    var asset = Failed(task) ? null : FindVehicleAsset(ToNetworkID(task.Result.Value));
+                    var asset = Failed(task) ? null : FindVehicleAsset(System.Convert.ToInt32(task.Result.Value));
                     var model = asset == null ? null : LoadModel(asset);
                     if (model == null)
                     {
@@ -228,14 +208,6 @@ namespace SpacecraftAR
             });
         }
 
-        private static int ToNetworkID(object value)
-        {
-            // The database gives numbers as long (or double), but a string is accepted too
-            int id;
-            var text = System.Convert.ToString(value, CultureInfo.InvariantCulture);
-            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out id) ? id : 0;
-        }
-
         /// <summary>
         /// Built-in types first, then those added at run time. Zero is an unset network ID.
         /// </summary>
@@ -243,12 +215,9 @@ namespace SpacecraftAR
         {
             if (networkID == 0) return null;
 
-            if (vehicles != null && vehicles.Items != null)
+            foreach (var asset in vehicles.Items)
             {
-                foreach (var asset in vehicles.Items)
-                {
-                    if (asset != null && asset.NetworkID == networkID) return asset;
-                }
+                if (asset.NetworkID == networkID) return asset;
             }
 
             VehicleAsset added;

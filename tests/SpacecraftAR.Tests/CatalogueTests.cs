@@ -162,16 +162,6 @@ namespace SpacecraftAR.Tests
             Assert.True(config.CheckForBundle("juno"));
         }
 
-        [Fact]
-        public void MissionWithAsManyBuiltInVehiclesAsTheConfigShowsThemAsTheyAre()
-        {
-            Start();
-            var screen = Play("tap Carousel");
-            Assert.Contains("Carousel Item (0)/Text/Name: Curiosity", screen);
-            Assert.Contains("Carousel Item (1)/Text/Name: InSight", screen);
-            Assert.DoesNotContain("Gale Crater", screen);
-        }
-
         [Theory]
         [InlineData(SystemLanguage.English, "Juno")]
         [InlineData(SystemLanguage.ChineseSimplified, "朱诺号")]

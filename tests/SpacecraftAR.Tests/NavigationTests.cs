@@ -100,12 +100,7 @@ namespace SpacecraftAR.Tests
         [Fact]
         public void NavigationButtonsReplacePushGoBackOrCallBack()
         {
-            AndroidRuntimePermissions.SetPhoneState("android.permission.CAMERA", false, false);
             Start();
-            Assert.Contains("ContinueButton", Play("grant CAMERA", "focus"));
-            var screen = Play("tap ContinueButton");
-            Assert.StartsWith("== SelectMissionView", screen);
-            Assert.DoesNotContain("BackButton", screen);
             Assert.StartsWith("== AppInfoView", Play("tap InfoButton"));
             Assert.StartsWith("== SelectMissionView", Play("tap CloseButton"));
 

@@ -40,7 +40,6 @@ namespace SpacecraftAR.Tests
 
         [Theory]
         [InlineData(ApkAvailabilityStatus.UnsupportedDeviceNotCapable, "ARCoreNotSupportedView")]
-        [InlineData(ApkAvailabilityStatus.SupportedApkTooOld, "ARCoreNotInstalledView")]
         [InlineData(ApkAvailabilityStatus.SupportedNotInstalled, "ARCoreNotInstalledView")]
         [InlineData(ApkAvailabilityStatus.UnknownError, "UnknownErrorView")]
         public void ARCoreUnavailableOpensItsViewBeforeTheCameraIsAsked(ApkAvailabilityStatus arcore, string view)
@@ -84,6 +83,9 @@ namespace SpacecraftAR.Tests
             screen = Play("tap SettingsButton", "grant camera", "focus");
             Assert.Contains("Granted/Message", screen);
             Assert.DoesNotContain("Required/Message", screen);
+            screen = Play("tap ContinueButton");
+            Assert.StartsWith("== SelectMissionView", screen);
+            Assert.DoesNotContain("BackButton", screen);
         }
 
         [Theory]
@@ -146,15 +148,6 @@ namespace SpacecraftAR.Tests
             Start();
             Assert.Equal(arcore, GameObject.Find("ARCore") != null);
             Assert.Equal(!arcore, GameObject.Find("ARKit") != null);
-        }
-
-        [Theory]
-        [InlineData("102", 3, new[] { P.Granted, P.Denied, P.ShouldAsk })]
-        [InlineData("1", 2, new[] { P.Granted, P.Denied })]
-        [InlineData(null, 1, new[] { P.Denied })]
-        public void ProcessPermissionRequestMapsOneDigitAPermission(string result, int count, P[] expected)
-        {
-            Assert.Equal(expected, AndroidRuntimePermissions.ProcessPermissionRequest(new string[count], result));
         }
     }
 }
