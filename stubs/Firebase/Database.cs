@@ -75,11 +75,6 @@ namespace Firebase.Database
             offline = true;
         }
 
-        public void GoOnline()
-        {
-            offline = false;
-        }
-
         // Runs an operation as the server would: a completed task while online, a faulted one while offline.
         internal static Task<T> Call<T>(Func<T> operation)
         {
@@ -334,11 +329,5 @@ namespace Firebase.Database
         }
 
         public DataSnapshot Snapshot { get; private set; }
-        public DatabaseError DatabaseError { get; private set; }
-    }
-
-    public class DatabaseError
-    {
-        public string Message { get; internal set; }
     }
 }

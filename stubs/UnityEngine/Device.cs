@@ -1,4 +1,4 @@
-// Stand-in for Unity's phone-only APIs: TouchScreenKeyboard (typed into and closed by the host) and the Android
+// Stand-in for Unity's phone-only APIs: TouchScreenKeyboard (typed into by the host) and the Android
 // Java bridge (AndroidJavaClass/Object/Proxy), which models only the keyboard-height query the app makes.
 using System;
 using System.Reflection;
@@ -9,7 +9,7 @@ namespace UnityEngine
 
     public class TouchScreenKeyboard
     {
-        public enum Status { Visible, Done, Canceled, LostFocus }
+        public enum Status { Visible, Canceled, LostFocus }
 
         // Host API: the open keyboard, or null.
         public static TouchScreenKeyboard Current { get; private set; }
@@ -31,11 +31,7 @@ namespace UnityEngine
             get { return status == Status.Visible; }
             set
             {
-                if (value && !active)
-                {
-                    Show();
-                }
-                else if (!value && active)
+                if (!value && active)
                 {
                     Close(Status.Canceled);
                 }
@@ -61,15 +57,6 @@ namespace UnityEngine
             {
                 string t = Current.content;
                 Current.text = c == '\b' ? (t.Length > 0 ? t.Substring(0, t.Length - 1) : t) : t + c;
-            }
-        }
-
-        // Host API: the user presses Done.
-        public static void HostClose()
-        {
-            if (Current != null)
-            {
-                Current.Close(Status.Done);
             }
         }
 

@@ -105,10 +105,6 @@ namespace UnityEngine
                 {
                     case JsonValueKind.String when t == typeof(string):
                         return e.GetString();
-                    case JsonValueKind.String when t.IsEnum:
-                        return Enum.Parse(t, e.GetString(), true);
-                    case JsonValueKind.String when t.IsPrimitive:
-                        return Convert.ChangeType(e.GetString(), t, Inv);
                     case JsonValueKind.True or JsonValueKind.False when t == typeof(bool):
                         return e.GetBoolean();
                     case JsonValueKind.Number when t.IsEnum:
@@ -143,18 +139,10 @@ namespace UnityEngine
                 w.WriteStringValue((string)v ?? "");
             else if (t == typeof(bool))
                 w.WriteBooleanValue((bool)v);
-            else if (t == typeof(float) || t == typeof(double))
-            {
-                double d = Convert.ToDouble(v, Inv);
-                if (!double.IsFinite(d))
-                    w.WriteStringValue(d.ToString(Inv));
-                else if (t == typeof(float))
-                    w.WriteNumberValue((float)v);
-                else
-                    w.WriteNumberValue(d);
-            }
-            else if (t == typeof(ulong))
-                w.WriteNumberValue((ulong)v);
+            else if (t == typeof(float))
+                w.WriteNumberValue((float)v);
+            else if (t == typeof(double))
+                w.WriteNumberValue((double)v);
             else if (t.IsPrimitive || t.IsEnum)
                 w.WriteNumberValue(Convert.ToInt64(v, Inv));
             else if (Element(t) != null)
