@@ -15,7 +15,7 @@ namespace SpacecraftAR.Example
     /// </summary>
     public static class Player
     {
-        public const string Commands = "tap NAME [X Y] | drag NAME DX | scroll NAME Y | type TEXT | back | plane | tracking on|off | grant PERMISSION | deny PERMISSION | focus | wait SECONDS | screen | quit";
+        public const string Commands = "tap NAME [X Y] | drag NAME DX | drag camera X Y DX DY [2] | pinch camera X Y FACTOR | twist camera X Y DEGREES | scroll NAME Y | type TEXT | back | plane | tracking on|off | grant PERMISSION | deny PERMISSION | focus | wait SECONDS | screen | quit";
 
         private static readonly Vector2 Centre = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
 
@@ -26,7 +26,7 @@ namespace SpacecraftAR.Example
             var command = words.Length == 0 ? string.Empty : words[0];
             var rest = words.Length > 1 ? words[1] : string.Empty;
             var target = rest.Split(' ')[0];
-            if ((command == "tap" || command == "drag" || command == "scroll") && target != "camera" && Find(target) == null)
+            if ((command == "tap" || command == "drag" || command == "pinch" || command == "twist" || command == "scroll") && target != "camera" && Find(target) == null)
             {
                 Console.WriteLine("nothing named " + target + " is on the screen");
                 return true;
@@ -36,11 +36,26 @@ namespace SpacecraftAR.Example
                 case "tap":
                     var tap = rest.Split(' ');
                     var at = tap.Length == 3 ? new Vector2(Number(tap[1]), Number(tap[2])) : Centre;
-                    Touches.Tap(tap[0] == "camera" ? null : Find(tap[0]), at);
+                    Touches.Tap(On(tap[0]), at);
                     break;
                 case "drag":
                     var drag = rest.Split(' ');
-                    Touches.Drag(Find(drag[0]), Centre, Number(drag[1]));
+                    if (drag.Length < 5)
+                    {
+                        Touches.Drag(Find(drag[0]), Centre, new Vector2(Number(drag[1]), 0));
+                    }
+                    else
+                    {
+                        Touches.Drag(On(drag[0]), At(drag), new Vector2(Number(drag[3]), Number(drag[4])), drag.Length > 5 ? int.Parse(drag[5]) : 1);
+                    }
+                    break;
+                case "pinch":
+                    var pinch = rest.Split(' ');
+                    Touches.Drag(On(pinch[0]), At(pinch), Vector2.zero, 2, Number(pinch[3]));
+                    break;
+                case "twist":
+                    var twist = rest.Split(' ');
+                    Touches.Drag(On(twist[0]), At(twist), Vector2.zero, 2, 1, Number(twist[3]));
                     break;
                 case "scroll":
                     var scroll = rest.Split(' ');
@@ -80,6 +95,8 @@ namespace SpacecraftAR.Example
         }
 
         private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+        private static GameObject On(string name) => name == "camera" ? null : Find(name);
+        private static Vector2 At(string[] words) => new Vector2(Number(words[1]), Number(words[2]));
         private static string Permission(string name) => name.Contains('.') ? name : "android.permission." + name.ToUpperInvariant();
 
         // The active object of that name, or whose path ends with it; the active view's objects come first.
@@ -97,7 +114,8 @@ namespace SpacecraftAR.Example
 
         private static string Path(Transform t) => t.parent == null || t.parent == Scene.Canvas.transform ? t.name : Path(t.parent) + "/" + t.name;
 
-        // The active view's name, every visible Text as "path: text", then every AR object the camera shows.
+        // The active view's name, every visible Text as "path: text", then every AR object the camera shows (its turn:
+        // degrees clockwise about the vertical axis, seen from above).
         public static string Screen()
         {
             var screen = new StringBuilder();
@@ -113,7 +131,9 @@ namespace SpacecraftAR.Example
             {
                 var p = ar.transform.position;
                 var s = ar.transform.localScale;
-                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "[AR] {0} at ({1:0.##}, {2:0.##}, {3:0.##}) scale {4:0.##}", ar.name, p.x, p.y, p.z, s.x));
+                var q = ar.transform.rotation;
+                var turn = Math.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y)) * 180 / Math.PI;
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "[AR] {0} at ({1:0.##}, {2:0.##}, {3:0.##}) scale {4:0.##} turn {5:0}", ar.name, p.x, p.y, p.z, s.x, turn));
             }
             return screen.ToString();
         }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Caches the thruster particle systems of the large and small boosters and sets the large
-/// thrusters' start color with an alpha taken from the inspector every frame.
+/// Caches the thruster particle systems of the large and small boosters and sets their start
+/// colors with alphas taken from the inspector every frame.
 /// </summary>
 public class BoosterParticlesController : MonoBehaviour {
 
@@ -77,8 +77,13 @@ public class BoosterParticlesController : MonoBehaviour {
 
             ParticleSystem.EmissionModule emissionModule = thruster.emission;
         }
-        // The small-booster color is computed but never applied to _smallBoosterThrusters.
         newColor = _smallThrusterColor;
         newColor.a = smallBoosterAlpha;
+
+        foreach (ParticleSystem thruster in _smallBoosterThrusters)
+        {
+            ParticleSystem.MainModule particleMain = thruster.main;
+            particleMain.startColor = newColor;
+        }
     }
 }//end BoosterParticlesController

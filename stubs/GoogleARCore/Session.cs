@@ -1,5 +1,5 @@
 // Stand-in for ARCore SDK for Unity's GoogleARCore session API (Session, AsyncTask, Frame.Raycast, APK checks), driven by
-// the phone's state in GoogleARCore.Phone.
+// the phone's state in GoogleARCore.Phone, whose one camera model gives the ray through a screen point.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -158,21 +158,26 @@ namespace GoogleARCore
 
     public static class Frame
     {
-        // Any screen point hits the first tracked plane at its centre pose (the camera is at the origin).
+        // The phone camera's ray through the screen point hits the nearest tracked plane where it meets it inside its
+        // boundary; hit flags other than the plane ones are not modelled.
         public static bool Raycast(float x, float y, TrackableHitFlags filter, out TrackableHit hitResult)
         {
             hitResult = new TrackableHit();
             var planeFlags = filter & (TrackableHitFlags.PlaneWithinPolygon | TrackableHitFlags.PlaneWithinBounds | TrackableHitFlags.PlaneWithinInfinity);
+            var (origin, direction) = Phone.ScreenRay(new Vector2(x, y));
+            float nearest = float.PositiveInfinity;
             foreach (var plane in Phone.Planes)
             {
-                if (planeFlags != TrackableHitFlags.None && plane.SubsumedBy == null && plane.TrackingState == TrackingState.Tracking)
+                float distance = (plane.CenterPose.position.y - origin.y) / direction.y;
+                Vector3 point = origin + direction * distance;
+                if (planeFlags != TrackableHitFlags.None && plane.SubsumedBy == null && plane.TrackingState == TrackingState.Tracking
+                    && distance > 0 && distance < nearest && plane.Contains(point))
                 {
-                    var pose = plane.CenterPose;
-                    hitResult = new TrackableHit { Pose = pose, Trackable = plane };
-                    return true;
+                    nearest = distance;
+                    hitResult = new TrackableHit { Pose = new Pose(point, plane.CenterPose.rotation), Trackable = plane };
                 }
             }
-            return false;
+            return nearest < float.PositiveInfinity;
         }
     }
 
@@ -219,6 +224,17 @@ namespace GoogleARCore
             FatalError = false;
             Planes.Clear();
             Sessions.Clear();
+        }
+
+        // The phone's camera: at the phone's pose (the origin, where the scene's camera stands), aimed at the centre of the
+        // example's `plane` (0, -1.4, 1.5) so that it shows at the screen's centre, with a 60° vertical field of view.
+        // Gives the ray from the camera through a screen point (pixels from the bottom left).
+        internal static (Vector3 origin, Vector3 direction) ScreenRay(Vector2 point)
+        {
+            Vector3 forward = new Vector3(0, -1.4f, 1.5f).normalized, up = Vector3.Cross(forward, Vector3.right);
+            float half = Screen.height / 2f, tan30 = 0.57735f;
+            Vector3 direction = forward + Vector3.right * ((point.x - Screen.width / 2f) / half * tan30) + up * ((point.y - half) / half * tan30);
+            return (Vector3.zero, direction.normalized);
         }
 
         // A tracked horizontal square plane of side 2 * halfSize around center.

@@ -1,4 +1,5 @@
-// Stand-in for ARCore SDK for Unity's trackables: Trackable, DetectedPlane (host-made, see Phone.AddPlane) and Anchor.
+// Stand-in for ARCore SDK for Unity's trackables: Trackable (tracking while a session is enabled and the phone tracks),
+// DetectedPlane (host-made, see Phone.AddPlane) and Anchor.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,10 +9,10 @@ namespace GoogleARCore
     {
         internal bool stopped;
 
-        // Paused while the phone does not track, Stopped for good once ARCore drops it.
+        // Paused while no ARCoreSession is enabled or the phone does not track, Stopped for good once ARCore drops it.
         public virtual TrackingState TrackingState
         {
-            get { return stopped ? TrackingState.Stopped : Phone.Tracking ? TrackingState.Tracking : TrackingState.Paused; }
+            get { return stopped ? TrackingState.Stopped : Phone.Tracking && Phone.Sessions.Count > 0 ? TrackingState.Tracking : TrackingState.Paused; }
         }
 
         public Anchor CreateAnchor(Pose pose)
@@ -37,6 +38,21 @@ namespace GoogleARCore
 
         public DetectedPlane SubsumedBy { get; private set; }
         public Pose CenterPose { get; private set; }
+
+        // Whether the point's x, z lies inside the boundary (even-odd rule).
+        internal bool Contains(Vector3 point)
+        {
+            bool inside = false;
+            for (int i = 0, j = boundary.Count - 1; i < boundary.Count; j = i++)
+            {
+                Vector3 a = boundary[i], b = boundary[j];
+                if ((a.z > point.z) != (b.z > point.z) && point.x < a.x + (point.z - a.z) * (b.x - a.x) / (b.z - a.z))
+                {
+                    inside = !inside;
+                }
+            }
+            return inside;
+        }
 
         public void GetBoundaryPolygon(List<Vector3> boundaryPoints)
         {

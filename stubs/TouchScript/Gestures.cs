@@ -1,5 +1,5 @@
-// Stand-in for TouchScript's gestures (TouchScript.Gestures): Gesture, TapGesture and ScreenTransformGesture. They fire
-// only when the host's touches (TouchScript.Touches) reach them.
+// Stand-in for TouchScript's gestures (TouchScript.Gestures): Gesture, TapGesture and ScreenTransformGesture (with each
+// step's deltas). They fire only when the host's touches (TouchScript.Touches) reach them.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,7 +8,9 @@ namespace TouchScript.Gestures
 {
     public class Gesture : MonoBehaviour
     {
+        public int NumPointers { get; internal set; }
         public Vector2 ScreenPosition { get; set; }
+        public Vector2 PreviousScreenPosition { get; internal set; }
     }
 
     public class TapGesture : Gesture
@@ -35,6 +37,11 @@ namespace TouchScript.Gestures.TransformGestures
         public event EventHandler<EventArgs> Transformed;
 
         public event EventHandler<EventArgs> TransformCompleted;
+
+        // Since the last Transformed: the move in screen pixels, the clockwise twist in degrees and the pinch factor.
+        public Vector3 DeltaPosition { get; internal set; }
+        public float DeltaRotation { get; internal set; }
+        public float DeltaScale { get; internal set; } = 1;
 
         // 0 started, 1 transformed, 2 completed.
         internal void Raise(int phase)

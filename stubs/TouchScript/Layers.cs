@@ -1,5 +1,7 @@
 // Stand-in for TouchScript's hit testing: TouchScript.Layers.TouchLayer (the host's touches ask the active ones in scene order),
-// TouchScript.Hit.HitData/HitResult and TouchScript.Pointers.IPointer with a plain Pointer.
+// StandardLayer (the camera layer: the UI object the host names, else the nearest collider along the phone camera's ray
+// through the touch point), TouchScript.Hit.HitData/HitResult and TouchScript.Pointers.IPointer with a plain Pointer.
+using GoogleARCore;
 using TouchScript.Hit;
 using TouchScript.Pointers;
 using UnityEngine;
@@ -12,6 +14,10 @@ namespace TouchScript.Pointers
 
     public class Pointer : IPointer
     {
+        internal Vector2 position;
+
+        // The UI object the host touches, or null for the camera view.
+        internal GameObject ui;
     }
 }
 
@@ -44,6 +50,18 @@ namespace TouchScript.Layers
         {
             hit = new HitData();
             return HitResult.Miss;
+        }
+    }
+
+    public class StandardLayer : TouchLayer
+    {
+        public override HitResult Hit(IPointer pointer, out HitData hit)
+        {
+            var p = (Pointer)pointer;
+            var (origin, direction) = Phone.ScreenRay(p.position);
+            Transform target = p.ui != null ? p.ui.transform : Physics.Raycast(origin, direction)?.transform;
+            hit = new HitData(target, this);
+            return target != null ? HitResult.Hit : HitResult.Miss;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's WWW, Caching and AssetBundle: files and file:// URLs are read, http(s) is fetched with HttpClient;
 // the result lands on the main thread in a later frame. WWW_REWRITE="FROM=TO" swaps a URL prefix first.
-// A bundle is a text file naming its placeholder models, one a line.
+// A bundle is a text file naming its placeholder models (each with a sphere collider round it), one a line.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,7 +133,8 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() => names.ConvertAll(n => n.ToLowerInvariant()).ToArray();
 
-        // The placeholder prefab: the named object with one "Model" child at scale 0.1, kept under an inactive holder.
+        // The placeholder prefab: the named object with one "Model" child at scale 0.1 carrying a sphere collider of radius 1.5
+        // round the model, kept under an inactive holder.
         public Object LoadAsset(string name)
         {
             string n = unloaded ? null : names.Find(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase));
@@ -151,6 +152,7 @@ namespace UnityEngine
             var model = new GameObject("Model");
             model.transform.SetParent(prefab.transform);
             model.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+            model.AddComponent<SphereCollider>().radius = 1.5f;
             return loaded[n] = prefab;
         }
 

@@ -9,6 +9,7 @@ using SpacecraftAR.Example;
 using SpacecraftAR.Services;
 using TouchScript;
 using TouchScript.Gestures;
+using TouchScript.Gestures.TransformGestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -130,7 +131,7 @@ namespace SpacecraftAR.Tests
             Play(Curiosity);
             Play("plane");
             Assert.Equal(1f, Shader.GetGlobalFloat("_ARPlaneMinOpacity"));
-            Touches.Tap(Player.Find("TapTarget"), Vector2.zero);
+            Touches.Tap(Player.Find("TapTarget"), new Vector2(540, 960));
             Engine.RunSeconds(0.25f);
             Assert.InRange(Shader.GetGlobalFloat("_ARPlaneMinOpacity"), 0.45f, 0.55f);
             Engine.RunSeconds(0.25f);
@@ -169,6 +170,7 @@ namespace SpacecraftAR.Tests
             var reticle = GameObject.Find("ARReticle").GetComponentInChildren<MeshRenderer>();
             Assert.Contains("ARModelView/PlaceVehicle/Message", Play("plane"));
             Assert.True(reticle.enabled);
+            Assert.Equal(new Vector3(0, -1.4f, 1.5f), reticle.transform.parent.position);
             Assert.Contains("ARModelView/ViewVehicle/InfoButton/Label: Info", Play("tap TapTarget"));
             Assert.False(reticle.enabled);
 
@@ -196,9 +198,10 @@ namespace SpacecraftAR.Tests
         }
 
         [Theory]
-        [InlineData(false, 1, 0)]
-        [InlineData(true, 2, 1)]
-        public void PlacesNothingOnAMissOrOnceAVehicleIsPlaced(bool tracking, int taps, int placed)
+        [InlineData(false, 960, 1, 0)]
+        [InlineData(true, 1800, 1, 0)]
+        [InlineData(true, 960, 2, 1)]
+        public void PlacesNothingOnAMissOrOnceAVehicleIsPlaced(bool tracking, float y, int taps, int placed)
         {
             Start();
             Play(Curiosity);
@@ -207,7 +210,7 @@ namespace SpacecraftAR.Tests
             var target = Player.Find("TapTarget");
             for (int i = 0; i < taps; i++)
             {
-                Touches.Tap(target, Vector2.zero);
+                Touches.Tap(target, new Vector2(540, y));
             }
             Assert.Equal(placed, Object.FindObjectsOfType<UserVehicle>().Length);
             Assert.Equal(placed, Object.FindObjectsOfType<Anchor>().Length);
@@ -230,6 +233,29 @@ namespace SpacecraftAR.Tests
 
             UserVehicle.CurrentUserVehicle.enabled = false;
             Assert.True(group.alpha == 0 && !group.interactable);
+        }
+
+        [Fact]
+        public void GesturesOnThePlacedVehicleTurnScaleAndMoveIt()
+        {
+            Start();
+            Play(Curiosity);
+            Assert.Contains("[AR] curiosity (User Vehicle) at (0.18, -1.4, 1.24) scale 1 turn 0", Play("plane", "tap TapTarget 700 800"));
+            var screen = Play("twist camera 700 800 30", "pinch camera 700 800 2", "drag camera 700 800 0 200");
+            Assert.Contains("[AR] curiosity (User Vehicle) at (0.2, -1.4, 1.57) scale 2 turn 30", screen);
+        }
+
+        [Fact]
+        public void GesturesStopAtTheFloorAndAFullSizeSwitchEndsOneAndFreezesPinching()
+        {
+            Place(Delta);
+            Assert.Contains("at (0, -1.3, 1.5) scale 1", Play("drag camera 540 960 0 192 2"));
+            Assert.Contains("at (0, -1.4, 1.5) scale 1", Play("drag camera 540 960 0 -1920 2"));
+            var vehicle = UserVehicle.CurrentUserVehicle;
+            vehicle.GetComponent<ScreenTransformGesture>().Transformed += (s, e) => vehicle.GetComponent<VehicleFullSizeController>().SetFullSize(true);
+            Assert.Contains("at (0, -1.9, 1.5) scale 10 turn 5", Play("twist camera 540 960 50"));
+            Assert.Null(Find<PointerCaptureLayer>().CapturingTransform);
+            Assert.Contains("at (0, -1.9, 1.5) scale 10 turn 55", Play("pinch camera 540 960 2", "twist camera 540 960 50"));
         }
 
         [Fact]
@@ -370,6 +396,7 @@ namespace SpacecraftAR.Tests
             main.startColor = Color.red;
             Engine.Frame();
             Assert.Equal(new Color(1f, 1f, 1f, 0.5f), large.main.startColor.color);
+            Assert.Equal(0.25f, vehicle.Find("Booster3/ThrusterParticles").GetComponent<ParticleSystem>().main.startColor.color.a);
 
             var exhaust = vehicle.Find("Exhaust");
             exhaust.localPosition = new Vector3(0, -1, 0);

@@ -137,8 +137,8 @@ namespace SpacecraftAR.Tests
             Engine.Frame();
             Assert.Equal(new Vector3(0, -1.4f, 1.5f), at);
 
-            Play("back", "tap FullSizeButton");
-            Assert.Contains("\"localScale\":{\"x\":10", Json("vehicles/" + id + "/transform"));
+            Play("back", "drag camera 540 960 0 200", "twist camera 540 1160 90", "tap FullSizeButton");
+            Assert.Matches("\"z\":0\\.415.*\"y\":0\\.7071.*\"localScale\":\\{\"x\":10", Json("vehicles/" + id + "/transform"));
             Play("tap GroupMissionButton", "tap DisconnectButton");
             Assert.Null(Json("rooms/" + room + "/anchors"));
             Assert.NotNull(Json("vehicles/" + id));

@@ -76,7 +76,7 @@ namespace SpacecraftAR.Tests
         {
             Start();
             var background = Player.ActiveView().GetComponentInChildren<MenuBackground>().GetComponent<RawImage>().material;
-            Touches.Drag(Carousel.gameObject, Vector2.zero, -400);
+            Touches.Drag(Carousel.gameObject, Vector2.zero, new Vector2(-400, 0));
             Touches.Tap(Carousel.gameObject, Vector2.zero);
             Engine.Frame();
             Assert.Same(Blurred("MARS"), background.GetTexture("_ImageA"));

@@ -15,6 +15,14 @@ namespace SpacecraftAR.Services
             }
 
             /// <summary>
+            /// Where the ray met the plane.
+            /// </summary>
+            public Vector3 Position
+            {
+                get { return hit.Pose.position; }
+            }
+
+            /// <summary>
             /// Anchors to the hit plane at the hit pose; the AnchorController removes the anchor (and
             /// what hangs under it) when tracking is lost or the session stops.
             /// </summary>
