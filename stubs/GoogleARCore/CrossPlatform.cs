@@ -7,11 +7,7 @@ using Firebase;
 
 namespace GoogleARCore.CrossPlatform
 {
-    public enum CloudServiceResponse
-    {
-        Success, ErrorNotSupportedByConfiguration, ErrorLocalizationFailed, ErrorResolvingCloudIdNotFound, ErrorServiceUnreachable,
-        ErrorInternal
-    }
+    public enum CloudServiceResponse { Success, ErrorResolvingCloudIdNotFound, ErrorInternal }
 
     public enum XPTrackingState { Tracking, Paused, Stopped }
 

@@ -6,26 +6,18 @@ using UnityEngine;
 
 namespace GoogleARCore
 {
-    public enum SessionStatus { None, Initializing, Tracking, LostTracking, NotTracking, FatalError }
+    public enum SessionStatus { None, Tracking, NotTracking, FatalError }
 
     public enum TrackingState { Tracking, Paused, Stopped }
 
-    public enum ApkAvailabilityStatus
-    {
-        UnknownError, UnknownChecking, UnknownTimedOut, UnsupportedDeviceNotCapable, SupportedNotInstalled, SupportedApkTooOld,
-        SupportedInstalled
-    }
+    public enum ApkAvailabilityStatus { UnknownError, UnsupportedDeviceNotCapable, SupportedNotInstalled, SupportedApkTooOld, SupportedInstalled }
 
-    public enum ApkInstallationStatus { Uninitialized, Requested, Success, Error, ErrorDeviceNotCompatible, ErrorUserDeclined }
+    public enum ApkInstallationStatus { Success, ErrorUserDeclined }
 
-    public enum TrackableQueryFilter { All, New, Updated }
+    public enum TrackableQueryFilter { All, New }
 
     [Flags]
-    public enum TrackableHitFlags
-    {
-        None = 0, PlaneWithinPolygon = 1, PlaneWithinBounds = 2, PlaneWithinInfinity = 4, FeaturePoint = 8,
-        Default = PlaneWithinPolygon | FeaturePoint
-    }
+    public enum TrackableHitFlags { None = 0, PlaneWithinPolygon = 1, PlaneWithinBounds = 2, PlaneWithinInfinity = 4 }
 
     public class AsyncTask<T>
     {

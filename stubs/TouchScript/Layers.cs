@@ -23,7 +23,7 @@ namespace TouchScript.Pointers
 
 namespace TouchScript.Hit
 {
-    public enum HitResult { Miss, Hit, Discard }
+    public enum HitResult { Miss, Hit }
 
     public struct HitData
     {

@@ -1,7 +1,7 @@
 // Host API of the TouchScript stand-in (the example and tests call it; it plays the touch screen):
 //   Touches.Tap(target, screenPosition) -> bool: every active TouchLayer, in scene order, is asked for a hit at that point
-//     (target: the UI object touched; null = the camera view); the first Hit gives the target (Discard: nothing is hit),
-//     else the named target. The active TapGesture on it or its nearest parent gets ScreenPosition and fires Tapped, then OnTap.
+//     (target: the UI object touched; null = the camera view); the first Hit gives the target, else the
+//     named target. The active TapGesture on it or its nearest parent gets ScreenPosition and fires Tapped, then OnTap.
 //   Touches.Drag(target, start, move, pointers = 1, pinch = 1, twist = 0) -> bool: the target is found the same way at
 //     start; its (or its nearest parent's) ScreenTransformGesture gets NumPointers, TransformStarted, ten Transformed
 //     steps that each take a tenth of the move (ScreenPosition goes from start to start + move), of the clockwise twist in
@@ -65,10 +65,6 @@ namespace TouchScript
                     continue;
                 }
                 HitResult result = layer.Hit(pointer, out HitData hit);
-                if (result == HitResult.Discard)
-                {
-                    return null;
-                }
                 if (result == HitResult.Hit && hit.Target != null)
                 {
                     return hit.Target.gameObject;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's text enums FontStyle and HorizontalWrapMode (namespace UnityEngine).
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public enum HorizontalWrapMode { Wrap, Overflow }
 }

@@ -49,8 +49,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
         {
             Engine.roots.Add(this);
@@ -172,13 +170,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
-            {
-                var parts = name.Split('/', 2);
-                var root = Engine.roots.FirstOrDefault(r => r.name == parts[0] && r.activeInHierarchy);
-                var found = root?.transform.Find(parts[1]);
-                return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
-            }
             return Engine.LiveObjects().FirstOrDefault(g => g.name == name);
         }
 
@@ -248,7 +239,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.root == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
     }
 

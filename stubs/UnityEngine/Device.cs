@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default, NumberPad }
 
     public class TouchScreenKeyboard
     {

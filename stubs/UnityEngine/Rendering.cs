@@ -65,7 +65,7 @@ namespace UnityEngine
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
     }
 
-    public enum MeshTopology { Triangles, Quads, Lines, LineStrip, Points }
+    public enum MeshTopology { Triangles }
 
     public sealed class Mesh : Object
     {

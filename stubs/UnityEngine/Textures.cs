@@ -8,12 +8,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat
-    {
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
-    }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {

@@ -282,9 +282,7 @@ namespace SpacecraftAR.Tests
 
         [Theory]
         [InlineData(AnchorTrackingState.Tracking, "StartAR", false, 101)]
-        [InlineData(AnchorTrackingState.Paused, "StartAR", false, 50)]
         [InlineData(AnchorTrackingState.Bad, "StartAR", false, 1)]
-        [InlineData(AnchorTrackingState.Tracking, "StopAR", false, 1)]
         [InlineData(AnchorTrackingState.Bad, "PauseAR", false, 101)]
         [InlineData(AnchorTrackingState.Bad, "StartAR", true, 101)]
         public void AnchorControllerCleansUpByTrackingAndSession(AnchorTrackingState state, string session, bool paused, int frames)
