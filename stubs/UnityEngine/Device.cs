@@ -33,7 +33,8 @@ namespace UnityEngine
             {
                 if (!value && active)
                 {
-                    Close(Status.Canceled);
+                    status = Status.Canceled;
+                    Current = Current == this ? null : Current;
                 }
             }
         }
@@ -70,15 +71,6 @@ namespace UnityEngine
             }
             status = Status.Visible;
             Current = this;
-        }
-
-        private void Close(Status s)
-        {
-            status = s;
-            if (Current == this)
-            {
-                Current = null;
-            }
         }
     }
 

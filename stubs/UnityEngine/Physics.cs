@@ -87,11 +87,10 @@ namespace UnityEngine
             return n;
         }
 
-        // The nearest collider the ray meets, or null.
+        // The nearest collider the ray (unit direction) meets, or null.
         internal static Collider Raycast(Vector3 origin, Vector3 direction)
         {
-            Vector3 unit = direction.normalized;
-            return Live().OrderBy(c => c.Cast(origin, unit)).FirstOrDefault(c => !float.IsInfinity(c.Cast(origin, unit)));
+            return Live().OrderBy(c => c.Cast(origin, direction)).FirstOrDefault(c => !float.IsInfinity(c.Cast(origin, direction)));
         }
 
         private static List<Collider> Live()
