@@ -151,22 +151,27 @@ public class GroupMissionRoomInput : MonoBehaviour
 		var canvasScaler = GetComponentInParent<CanvasScaler>();
 		var keyboardHeight = GetKeyboardHeight();
 		var parentRectTransform = transform.parent as RectTransform;
-		// Moves the panel by half the keyboard height, scaled by screen height over the reference
-		// height: a 600 px keyboard on a 1920 px screen with a 1080 reference gives 533.3.
-		var heightAdjust = 0.5f * keyboardHeight * (Screen.height / canvasScaler.referenceResolution.y);
+		// Moves the panel by half the keyboard height, scaled by the reference height over screen
+		// height: a 600 px keyboard on a 1920 px screen with a 1080 reference gives 168.75.
+		var heightAdjust = 0.5f * keyboardHeight * (canvasScaler.referenceResolution.y / Screen.height);
 
 		parentRectTransform.offsetMin = new Vector2(parentRectTransform.offsetMin.x, heightAdjust);
 	}
 
 	private int GetKeyboardHeight()
 	{
+		if (Application.platform != RuntimePlatform.Android)
+		{
+			return 0;
+		}
+
 		using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		using (var view = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity").Get<AndroidJavaObject>("mUnityPlayer").Call<AndroidJavaObject>("getView"))
 		using (var frame = new AndroidJavaObject("android.graphics.Rect"))
 		{
 			view.Call("getWindowVisibleDisplayFrame", frame);
 			// Keyboard height is the part of the screen outside the visible window frame; this
-			// runs only on Android.
+			// runs only on Android, elsewhere the height is 0.
 			return Screen.height - frame.Call<int>("height");
 		}
 	}

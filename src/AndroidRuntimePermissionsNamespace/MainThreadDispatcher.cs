@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace AndroidRuntimePermissionsNamespace
@@ -7,6 +8,8 @@ namespace AndroidRuntimePermissionsNamespace
 	public class MainThreadDispatcher : MonoBehaviour
 	{
 		private static MainThreadDispatcher m_instance;
+		private static readonly Queue<Action> pendingFunctions = new Queue<Action>();
+
 		/// <summary>
 		/// Created on first use and kept across scene loads, so a pending callback still runs after
 		/// a scene change.
@@ -25,11 +28,25 @@ namespace AndroidRuntimePermissionsNamespace
 			}
 		}
 
-		// Delegates the given function to main thread
+		// Creates the dispatcher on the main thread, before a result can arrive on another thread
+		public static void Initialize()
+		{
+			_ = Instance;
+		}
+
+		// Delegates the given function to main thread: it is queued here and started by Update
 		public static void ExecuteOnMainThread( Action functionToExecute )
 		{
 			if( functionToExecute != null )
-				Instance.StartCoroutine( ExecuteOnMainThreadCoroutine( functionToExecute ) );
+				lock( pendingFunctions )
+					pendingFunctions.Enqueue( functionToExecute );
+		}
+
+		private void Update()
+		{
+			lock( pendingFunctions )
+				while( pendingFunctions.Count > 0 )
+					StartCoroutine( ExecuteOnMainThreadCoroutine( pendingFunctions.Dequeue() ) );
 		}
 
 		private static IEnumerator ExecuteOnMainThreadCoroutine( Action functionToExecute )

@@ -42,6 +42,7 @@ namespace AndroidRuntimePermissionsNamespace
 			result = null;
 			this.permissions = permissions;
 			this.callback = callback;
+			MainThreadDispatcher.Initialize();
 		}
 
 		public void OnPermissionResult( string result )

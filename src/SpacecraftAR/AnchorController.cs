@@ -14,10 +14,10 @@ namespace SpacecraftAR
 		/// </summary>
 		private AnchorStatus status;
 		/// <summary>
-		/// Starts at zero, so an anchor that is not tracking on its first frames is removed on the
-		/// first such frame.
+		/// Starts at the same second of grace that tracking gives, so an anchor that is not yet
+		/// tracking on its first frames is not removed at once.
 		/// </summary>
-		private float timeUntilCleanup;
+		private float timeUntilCleanup = 1.0f;
 
 		private void Awake()
 		{

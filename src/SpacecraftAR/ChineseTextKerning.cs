@@ -62,9 +62,9 @@ namespace SpacecraftAR
                     continue;
 
                 // The remaining space is split evenly over the gaps. For a rect 300 wide, a line
-                // 240 wide and indices 0 to 10, each character moves 6 more than the one before
-                // it.
-                float offset = (mWidth - l.LineWidth) / (l.BreakCharacterIndex - l.StartCharacterIndex);
+                // 240 wide and characters 0 to 10 (10 gaps), each character moves 6 more than the
+                // one before it, and the last one ends at the rect's edge.
+                float offset = (mWidth - l.LineWidth) / (l.BreakCharacterIndex - l.StartCharacterIndex - 1);
 
                 // The first character stays in place, so the line keeps its left edge.
                 for (int index = l.StartCharacterIndex + 1; index < l.BreakCharacterIndex; index++)
@@ -245,8 +245,8 @@ namespace SpacecraftAR
                 }
 
                 // A run wider than maxwidth by itself is still placed whole on its own line, and
-                // that line overflows.
-                if (lineWidth + wordWidth >= maxwidth)
+                // that line overflows; at the start of a line it needs no break before it.
+                if (output.Length > startIndex && lineWidth + wordWidth >= maxwidth)
                 {
                     // output.Length is the index of the break that is about to be appended.
                     if (kerning) lines.Add(new LineKerningInfo(startIndex, output.Length, lineWidth));

@@ -14,10 +14,10 @@ namespace SpacecraftAR {
         private readonly Dictionary<Graphic, Color> cachedGraphicColors = new Dictionary<Graphic, Color>();
 
         /// <summary>
-        /// Colours are captured in Start, which runs after the first OnEnable; that first
-        /// ClearError finds no cache and sets white.
+        /// Colours are captured in Awake, which runs before the first OnEnable, so that first
+        /// ClearError restores them.
         /// </summary>
-        private void Start() {
+        private void Awake() {
             foreach (var graphic in errorGraphics) {
                 // Duplicate graphics in the array are stored once with their current colour.
                 if (cachedGraphicColors.ContainsKey(graphic)) {

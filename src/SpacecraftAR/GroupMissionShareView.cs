@@ -116,6 +116,8 @@ namespace SpacecraftAR
         
         public void DisconnectHandler()
         {
+            // A host or join still in progress ends here, so it cannot connect afterwards.
+            StopAllCoroutines();
             if (database)
             {
                 database.Disconnect();
@@ -145,6 +147,7 @@ namespace SpacecraftAR
             
             if (database == null)
             {
+                ActivateStateObject(roomEntryStateObject);
                 errorObject.ShowError("Unable to connect to internet");
                 yield break;
             }

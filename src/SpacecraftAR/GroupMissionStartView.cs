@@ -93,9 +93,10 @@ namespace SpacecraftAR
         {
             ActivateStateObject(connectingStateObject);
             
-            // With no database, the connecting state stays shown alongside the error.
+            // With no database, room entry is shown again with the error.
             if (database == null)
             {
+                ActivateStateObject(roomEntryStateObject);
                 errorObject.ShowError("Unable to connect to internet");
                 yield break;
             }

@@ -84,9 +84,9 @@ namespace SpacecraftAR
                 return;
             }
 
-            // No entry for this language: restore the Awake font. activeFontAsset is left
-            // unchanged, so a later switch back to its language returns early without reapplying
-            // that font.
+            // No entry for this language: restore the Awake font, which is then the active one, so
+            // a later switch back to a listed language reapplies its font.
+            activeFontAsset = new LocalizationFontAsset { Language = language, Font = originalFont };
             target.font = originalFont;
         }
     }

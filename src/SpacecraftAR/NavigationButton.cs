@@ -41,9 +41,10 @@ namespace SpacecraftAR {
 		/// </summary>
 		private void Awake() {
             
-            gesture = 
-                GetComponent<TapGesture>() ??
-                gameObject.AddComponent<TapGesture>();
+            gesture = GetComponent<TapGesture>();
+            if (gesture == null) {
+                gesture = gameObject.AddComponent<TapGesture>();
+            }
         }
 
         private void OnValidate() {

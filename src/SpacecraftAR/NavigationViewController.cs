@@ -192,8 +192,8 @@ namespace SpacecraftAR {
                 Hidden(this, args);
             }
             // Same pattern as popping: deactivation waits for the outgoing animation when there is
-            // one.
-            if (animator && animator.Transition(args, DeactivateGameObject)) {
+            // one, unless the view pushed over this one keeps it active.
+            if (animator && animator.Transition(args, args.NextNavigationView.ViewPrefab.DisableViewsUnder ? DeactivateGameObject : (System.Action)null)) {
                 controller.AddNavigationLock(animator);
             } else {
                 gameObject.SetActive(false);

@@ -18,7 +18,7 @@ namespace SpacecraftAR {
 
         public float Zoom {
             get { return zoom; }
-            set { zoom = value; ApplyUVRect(); }
+            set { zoom = value; UpdateUVRect(); }
         }
 
         private void Start() {

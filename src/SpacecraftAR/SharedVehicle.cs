@@ -78,10 +78,10 @@ namespace SpacecraftAR
                 vehicleID = VehicleDatabase.CreateVehicleUUID();
             }
 
-            Debug.Log("SharingVehicle??  -- id: " + vehicleID + "- name: " + VehicleType.CarouselName);
+            Debug.Log("SharingVehicle??  -- id: " + vehicleID + "- name: " + (VehicleType ? VehicleType.CarouselName : null));
             // A zero network ID means the asset has not been set up yet; it is filled from the
             // parsed config and its downloaded bundle path.
-            if (VehicleType.NetworkID == 0)
+            if (VehicleType && VehicleType.NetworkID == 0)
             {
                 string path = Application.persistentDataPath + "/assetBundles/unity2018_f2/" + parseConfig.platformABDidectoryName + "/" + parseConfig.getVehicle(VehicleType.CarouselName).modelName + ".unity3d";
                 VehicleType.initializeVehicleAsset(parseConfig.getVehicle(VehicleType.CarouselName), path);
@@ -89,7 +89,7 @@ namespace SpacecraftAR
                 Debug.Log("ZZ");
             }
 
-            Debug.Log("Adding Vehicle to Database  -- id: " + vehicleID + "- name: " + VehicleType.CarouselName);
+            Debug.Log("Adding Vehicle to Database  -- id: " + vehicleID + "- name: " + (VehicleType ? VehicleType.CarouselName : null));
             members.Add(vehicleID, this);
 
             vehicleDataRef = VehicleDatabase.VehicleDataReference(vehicleID);

@@ -20,8 +20,7 @@ namespace SpacecraftAR
             Vector3 normalScale = transform.GetChild(0).localScale;
             fullsizeScale = new Vector3(1f / normalScale.x, 1f / normalScale.y, 1f / normalScale.z);
 
-            // Recorded once here; the reset branch in UpdateScale writes this value back into the
-            // root's local Y.
+            // Recorded once here.
             initialZPosition = transform.GetChild(0).localPosition.z;
             parseConfig = FindObjectOfType<ParseConfigFile>();
         }
@@ -84,7 +83,7 @@ namespace SpacecraftAR
                 // not changed between the two calls.
                 touchController.accumulatedHeight = touchController.accumulatedHeight + fullSizeVerticalOffset;
                 touchController.planeLevel = touchController.planeLevel + fullSizeVerticalOffset;
-                transform.localPosition = new Vector3(transform.localPosition.x, initialZPosition, transform.localPosition .z);
+                transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + fullSizeVerticalOffset, transform.localPosition .z);
                 Debug.Log("AA IsFullSize transform.localPosition: (" + transform.localPosition.x + ", " + transform.localPosition.y + ", " + transform.localPosition + ")");
                 transform.localScale = previousScale;
             }

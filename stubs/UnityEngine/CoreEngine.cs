@@ -46,6 +46,17 @@ namespace UnityEngine
 
         public static void RunOnMainThread(Action action) => mainThreadQueue.Enqueue(action);
 
+        // As in Unity, objects are made and coroutines started only on the thread that runs the frames.
+        private static int mainThread = Environment.CurrentManagedThreadId;
+
+        internal static void MainThreadOnly(string what)
+        {
+            if (Environment.CurrentManagedThreadId != mainThread)
+            {
+                throw new InvalidOperationException(what + " can only be called from the main thread.");
+            }
+        }
+
         // As in the Unity player, the main thread's SynchronizationContext posts work to the next frame.
         private static readonly MainThreadContext mainThreadContext = new MainThreadContext();
 
@@ -68,6 +79,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            mainThread = Environment.CurrentManagedThreadId;
             System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             if (RealTime)
             {
@@ -175,6 +187,7 @@ namespace UnityEngine
             Application.systemLanguage = SystemLanguage.English;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             Debug.Lines.Clear();
+            mainThread = Environment.CurrentManagedThreadId;
             System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             Guard(() => Resetting?.Invoke());
         }
@@ -379,6 +392,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
+            MainThreadOnly("StartCoroutine");
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");

@@ -60,6 +60,7 @@ namespace UnityEngine
 
         internal GameObject(string name, bool rect)
         {
+            Engine.MainThreadOnly("GameObject");
             this.name = name;
             Attach(rect ? new RectTransform() : new Transform());
         }

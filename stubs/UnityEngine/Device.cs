@@ -1,5 +1,5 @@
 // Stand-in for Unity's phone-only APIs: TouchScreenKeyboard (typed into by the host) and the Android
-// Java bridge (AndroidJavaClass/Object/Proxy), which models only the keyboard-height query the app makes.
+// Java bridge (AndroidJavaClass/Object/Proxy), which models only the keyboard-height query the app makes, on Android.
 using System;
 using System.Reflection;
 
@@ -85,7 +85,7 @@ namespace UnityEngine
 
         internal AndroidJavaObject(string className, bool known)
         {
-            if (!known)
+            if (!known || Application.platform != RuntimePlatform.Android)
             {
                 throw new Exception("java.lang.ClassNotFoundException: " + className + " (no Android device here)");
             }

@@ -230,6 +230,7 @@ namespace SpacecraftAR.Tests
             Assert.Contains("[AR] deltaiiheavy (User Vehicle) at (0, -1.4, 1.5) scale 1", Play("tap FullSizeButton"));
             Assert.False(touch.FreezeScaling);
             Assert.Equal((0f, 0f), (touch.planeLevel, touch.accumulatedHeight));
+            Assert.Contains("at (0, -1.3, 1.5) scale 1", Play("drag camera 540 960 0 192 2", "tap FullSizeButton", "tap FullSizeButton"));
 
             UserVehicle.CurrentUserVehicle.enabled = false;
             Assert.True(group.alpha == 0 && !group.interactable);

@@ -81,12 +81,16 @@ namespace SpacecraftAR.Tests
         {
             Start();
             OtherVehicle("4321", 2, new Vector3(1, -1, 2));
+            Scene.Canvas.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(540, 960);
+            var digit = Scene.Views["GroupMissionShare"].ViewPrefab.transform.Find("RoomEntry/RoomInput/Digit0").GetComponent<UnityEngine.UI.Text>();
+            digit.color = Color.gray;
             Play(Placed);
             var screen = Play("tap JoinButton");
             Assert.Contains("RoomEntry/Message: Enter the 4-digit code", screen);
             Assert.True(TouchScreenKeyboard.visible);
             var panel = (RectTransform)Player.Find("RoomEntry").transform;
-            Assert.Equal(300f, panel.offsetMin.y, 3);
+            Assert.Equal(150f, panel.offsetMin.y, 3);
+            Assert.Equal(Color.gray, Player.Find("RoomInput/Digit0").GetComponent<UnityEngine.UI.Text>().color);
 
             Assert.Contains("RoomInput/Error: The code should be 4 numbers.", Play("type 12", "tap ConnectButton"));
             screen = Play("type 345");
@@ -115,14 +119,25 @@ namespace SpacecraftAR.Tests
             Assert.StartsWith("== SelectMissionView", Play("back"));
         }
 
-        [Fact]
-        public void StartViewCancelsAndWithoutADatabaseCannotConnect()
+        [Theory]
+        [InlineData(RuntimePlatform.Android, "GroupMissionStartView")]
+        [InlineData(RuntimePlatform.IPhonePlayer, "GroupMissionStartView")]
+        [InlineData(RuntimePlatform.Android, "GroupMissionShareView")]
+        public void RoomEntryCancelsAndWithoutADatabaseSaysItCannotConnect(RuntimePlatform platform, string view)
         {
+            Application.platform = platform;
             Start();
+            if (view == "GroupMissionShareView")
+            {
+                Play(Placed.Take(4).ToArray());
+            }
             ((Dictionary<Type, object>)typeof(ServiceLocator).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(typeof(VehicleDatabase));
-            Assert.StartsWith("== SelectMissionView", Play("tap GroupMissionButton", "tap CancelButton"));
-            Assert.Contains("Connecting...", Play("tap GroupMissionButton", "type 4321", "tap ConnectButton"));
-            Assert.Equal("Unable to connect to internet", Scene.Canvas.transform.Find("ViewContainer/GroupMissionStartView/RoomEntry/RoomInput/Error").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.DoesNotContain(view, Play("tap GroupMissionButton", "tap CancelButton"));
+            var screen = Play("tap GroupMissionButton", view == "GroupMissionShareView" ? "tap JoinButton" : "screen", "type 4321", "tap ConnectButton");
+            Assert.DoesNotContain("Connecting...", screen);
+            Assert.Contains(view + "/RoomEntry/RoomInput/Error: Unable to connect to internet", screen);
+            Assert.Equal(platform == RuntimePlatform.Android ? 300f : 0f, ((RectTransform)Player.Find("RoomEntry").transform).offsetMin.y, 3);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
@@ -182,6 +197,8 @@ namespace SpacecraftAR.Tests
 
             Play("tap GroupMissionButton", "tap HostButton", "wait 1");
             Assert.Contains("Disconnected/HostButton", Play("tap CancelButton"));
+            Assert.False(Scene.Database.IsConnected);
+            Assert.Contains("Disconnected/HostButton", Play("tap HostButton", "tap CancelButton", "wait 1"));
             Assert.False(Scene.Database.IsConnected);
             Assert.StartsWith("== ARModelView", Play("tap CancelButton"));
             Assert.Contains("RoomEntry/Message", Play("tap GroupMissionButton", "tap JoinButton"));

@@ -71,6 +71,9 @@ namespace SpacecraftAR.Tests
             localized.UpdateText(SystemLanguage.French, "Français");
             Assert.Same(original, label.font);
             Assert.Equal("Français", label.text);
+            Application.systemLanguage = SystemLanguage.ChineseSimplified;
+            localized.UpdateText(SystemLanguage.ChineseSimplified, "中文");
+            Assert.Same(Scene.ChineseFont, label.font);
         }
 
         [Theory]

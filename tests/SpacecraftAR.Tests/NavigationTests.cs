@@ -47,7 +47,11 @@ namespace SpacecraftAR.Tests
 
             Scene.Navigation.NavigateAndPush(Scene.Views["Photo"]);
             Assert.True(missions.gameObject.activeSelf);
-            Play("back");
+            Play("back", "tap InfoButton");
+            Scene.Navigation.NavigateAndPush(Scene.Views["Photo"]);
+            Engine.RunSeconds(0.5f);
+            Assert.True(View("AppInfoView").activeSelf);
+            Play("back", "back");
             Scene.Navigation.NavigateAndReplace(Scene.Views["AppInfo"]);
             Assert.False(missions.gameObject.activeSelf);
             Assert.False(BackShown);

@@ -126,13 +126,22 @@ namespace SpacecraftAR.Tests
                 Assert.Same(permissions, names);
                 Assert.Equal(new[] { P.Granted, P.Denied, P.ShouldAsk }, results);
             });
+            Exception thrown = null;
             var java = new Thread(() =>
             {
-                async.Invoke("OnPermissionResult", new object[] { "102" });
-                async.Invoke("OnPermissionResult", new object[] { "102" });
+                try
+                {
+                    async.Invoke("OnPermissionResult", new object[] { "102" });
+                    async.Invoke("OnPermissionResult", new object[] { "102" });
+                }
+                catch (Exception e)
+                {
+                    thrown = e;
+                }
             });
             java.Start();
             java.Join();
+            Assert.Null(thrown);
             Assert.Equal(0, calls);
             Engine.RunFrames(2);
             Assert.Equal(1, calls);
