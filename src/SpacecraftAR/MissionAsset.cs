@@ -34,9 +34,8 @@ namespace SpacecraftAR
             }
             set
             {
-                // The setter assigns to the property itself, so any assignment recurses until the
-                // stack overflows.
-                CarouselName = value;
+                // Stores the text the getter reads, for the current language.
+                ServiceLocator.LocateService<LocalizationService>().AddLocalizationItem(ServiceLocator.LocateService<LocalizationService>().CurrentLanguage, string.Format("CARD_TITLE_{0}", menuCardData.LocalizationKey), value);
             }
         }
 
@@ -48,21 +47,20 @@ namespace SpacecraftAR
             }
             set
             {
-                CarouselDescription = value;
+                ServiceLocator.LocateService<LocalizationService>().AddLocalizationItem(ServiceLocator.LocateService<LocalizationService>().CurrentLanguage, string.Format("CARD_SUBTITLE_{0}", menuCardData.LocalizationKey), value);
             }
         }
 
         public Sprite CarouselBackground
         {
             get { return menuCardData.BackgroundImage; }
-            // As with the other setters here, this recurses endlessly.
-            set { CarouselBackground = value; }
+            set { menuCardData.BackgroundImage = value; }
         }
 
         public Sprite CarouselBlurredBackground
         {
             get { return menuCardData.BlurredBackgroundImage; }
-            set { CarouselBlurredBackground = value; }
+            set { menuCardData.BlurredBackgroundImage = value; }
         }
 
     }//end MissionAsset class

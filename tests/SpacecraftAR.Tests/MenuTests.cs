@@ -50,6 +50,15 @@ namespace SpacecraftAR.Tests
             Assert.Contains("Carousel Item (0)/Text/Name: SMAP", screen);
             Assert.Contains("Carousel Item (0)/Text/Description: Soil moisture satellite", screen);
             Assert.Equal(1f, Player.ActiveView().GetComponentInChildren<MenuBackground>().GetComponent<RawImage>().material.GetFloat("_Fade"));
+
+            var mars = Scene.Missions["MARS"];
+            var earth = Scene.Missions["EARTH"].CarouselBackground;
+            mars.CarouselName = "Ares";
+            mars.CarouselDescription = "Red";
+            mars.CarouselBackground = mars.CarouselBlurredBackground = earth;
+            Assert.Equal("Ares: Red", mars.CarouselName + ": " + mars.CarouselDescription);
+            Assert.Same(earth, mars.CarouselBackground);
+            Assert.Same(earth, mars.CarouselBlurredBackground);
         }
 
         [Theory]
