@@ -68,6 +68,7 @@ namespace SpacecraftAR
 		
 		private void buildBackgroundWithTexture(Texture2D menuBackground)
 		{
+			Destroy(this.background.gameObject);
 			this.background = Instantiate(
 				this.backgroundPrefab, transform);
 			this.background.name = this.backgroundPrefab.name;
@@ -137,9 +138,8 @@ namespace SpacecraftAR
 			{
 				Debug.Log("Built in vehicle count: " + selection.Mission.vehicles.Count + " -- Config vehicle count: " +  config.vehiclesPerMission[transformedMissionNameToConfigDataFormat]);
 
-				// The array is sized from the configured count. If more config entries match than
-				// that count, the assignments below go out of range; if fewer match, the trailing
-				// slots stay null.
+				// The array is sized from the configured count; each config entry adds at most one
+				// vehicle, and the slots left empty are trimmed before the carousel is filled.
 				VehicleAsset[] vehicles = new VehicleAsset[config.vehiclesPerMission[transformedMissionNameToConfigDataFormat]];
 			
 				// grab the Built In vehicles first, so they'll be first in the menu
@@ -164,6 +164,7 @@ namespace SpacecraftAR
 								vehicles[carouselIndex].setCarouselDescription(config.vehicles[j].caption);
 								Debug.Log("Vehicle " + vehicles[carouselIndex].getCarouselName() + " added to list with description: " + vehicles[carouselIndex].getCarouselDescription());
 								carouselIndex++;
+								break;
 							}
 						}
 					}
@@ -187,10 +188,14 @@ namespace SpacecraftAR
 						// The bundle path is
 						// persistentDataPath/assetBundles/unity2018_f2/<platform dir>/<lowercased
 						// model name>.unity3d.
-						va.initializeVehicleAsset(config.vehicles[i],
+						// A vehicle whose menu images are not on the device is left out.
+						if (!va.initializeVehicleAsset(config.vehicles[i],
 								Application.persistentDataPath +
 									"/assetBundles/unity2018_f2/" + config.platformABDidectoryName +
-									"/" + config.vehicles[i].modelName.ToLower() + ".unity3d");
+									"/" + config.vehicles[i].modelName.ToLower() + ".unity3d"))
+						{
+							continue;
+						}
 
 						Texture2D wallpaper = new Texture2D(100, 100);
 
@@ -199,15 +204,14 @@ namespace SpacecraftAR
 							Debug.Log("File " + Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred + " not available! ");
 						}
 						Debug.Log("File " + Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred + " available??? ");
-						// ReadAllBytes throws when the image is missing; the existence check above
-						// only logs.
+						// initializeVehicleAsset has found this image, so the read does not throw.
 						wallpaper.LoadImage(
 							File.ReadAllBytes(
 								Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred));
 						this.background.currentImageA = wallpaper;
 
-						// Every non-built-in vehicle instantiates another background under this
-						// object, in addition to the one from Awake.
+						// Every non-built-in vehicle replaces the background under this object with
+						// a new one.
 						buildBackgroundWithTexture(wallpaper);
 
 						this.carousel.UpdateMenuBackground(this.background);
@@ -221,8 +225,8 @@ namespace SpacecraftAR
 				}
 
 
-				// Logging dereferences every slot, so a null slot left by a count mismatch throws
-				// here before the carousel is filled.
+				System.Array.Resize(ref vehicles, carouselIndex);
+
 				foreach (var va in vehicles)
 				{
 					Debug.Log("va: " + va.getCarouselName() + "  -- ");
@@ -292,11 +296,13 @@ namespace SpacecraftAR
 			if (www.error != null)
 			{
 				Debug.LogError("WWW " + www.url + " download had an error: " + www.error);
+				www.Dispose();
 				yield break;
 			}
 			else
 			{
 				assetBundle = www.assetBundle;
+				www.Dispose();
 				if (assetBundle == null)
 				{
 					Debug.Log("############AB  :: NULL");

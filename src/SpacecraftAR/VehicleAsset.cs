@@ -181,6 +181,7 @@ namespace SpacecraftAR
             if (File.Exists(Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred) == false)
             {
                 Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred + " not available! ");
+                Destroy(f);
                 return false;
             }
 
@@ -196,6 +197,7 @@ namespace SpacecraftAR
             if (File.Exists(Application.persistentDataPath + "/images/" + vehicle.infoImage) == false)
             {
                 Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.infoImage + " not available! ");
+                Destroy(c);
                 return false;
             }
 
@@ -246,7 +248,7 @@ namespace SpacecraftAR
             //set the non localized stuff
             this._carouselDescription = vehicle.caption;
             this.isIncludedInApp = vehicle.isIncludedInApp;
-            Debug.Log("Current Language: " + ServiceLocator.LocateService<LocalizationService>().CurrentLanguage);   
+            Debug.Log("Current Language: " + language);   
 
             if(this._carouselName != null)
             {

@@ -182,7 +182,28 @@ namespace SpacecraftAR.Tests
             var juno = (VehicleAsset)Player.Find("Carousel").GetComponent<Carousel>().GetFocusedItemData();
             Assert.Equal(8, juno.NetworkID);
             Assert.Equal(infoName, juno.InfoName);
+            ((Dictionary<Type, object>)typeof(ServiceLocator).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(typeof(LocalizationService));
+            Assert.True(new VehicleAsset().initializeVehicleAsset(Scene.Config.getVehicle("Juno"), Saved(Bundle)));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        // Offline, Juno's menu files were never saved; a built-in list that lacks Voyager or repeats its vehicles.
+        [Theory]
+        [InlineData(false, "Cassini Voyager", 2, "Voyager")]
+        [InlineData(true, "Cassini", 2, "Juno")]
+        [InlineData(true, "Cassini Cassini Voyager Voyager", 3, "Voyager")]
+        public void MenuHoldsOneCardForEachConfigEntryItCanShowAndOneBackground(bool served, string builtIn, int count, string second)
+        {
+            if (served)
+            {
+                ServeVehicles();
+            }
+            Start();
+            Scene.Set(Scene.Missions["EXPLORERS"], "vehicles", builtIn.Split(' ').Select(n => Scene.Vehicles[n]).ToArray());
+            var screen = Play("tap RightArrow", "tap RightArrow", "tap Carousel", "back", "tap Carousel");
+            Assert.Contains("Carousel Item (0)/Text/Count: " + count, screen);
+            Assert.Contains("Carousel Item (1)/Text/Name: " + second, screen);
+            Assert.Single(Player.ActiveView().GetComponentsInChildren<MenuBackground>());
         }
 
         [Fact]
