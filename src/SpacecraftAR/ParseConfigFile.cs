@@ -209,7 +209,7 @@ namespace SpacecraftAR
       if (configWWW.error != null)
       {
         Debug.Log("Error loading config file from server: " + configWWW.error + "  " + "\nTry saved config file");
-        configWWW = new WWW(Application.persistentDataPath + "/" + url);
+        configWWW = new WWW("file://" + Application.persistentDataPath + "/" + url);
         while (!configWWW.isDone && configWWW.error == null)
         {
           Debug.Log("configWWW(" + configWWW.url + ") -- " + configWWW.progress + " % complete");
@@ -275,7 +275,7 @@ namespace SpacecraftAR
       // A cached bundle older than the config's date for this platform is deleted, so it is
       // fetched again on next use. A missing file or an unparsable date leaves the cache alone.
       DateTime downloadFileLastModifiedDate;
-      string abPath = Application.persistentDataPath + "/assetBundles/" + unityVersion + "/" + platformABDidectoryName + "/" + vehicle.modelName + ".unity3d";
+      string abPath = Application.persistentDataPath + "/assetBundles/" + unityVersion + "/" + platformABDidectoryName + "/" + vehicle.modelName.ToLower() + ".unity3d";
 
       Debug.Log("Testing date for vehicle " + vehicle.vehicleName + "  --model created date: " + vehicle.updatedDate + "  --AssetBundlePath: " + abPath);
       if (!File.Exists(abPath)) return;
@@ -338,10 +338,9 @@ namespace SpacecraftAR
           vehicles[i].menuImageBlurred = json[i].GetField("menuImageBlurred").str;
           vehicles[i].infoImage = json[i].GetField("infoImage").str;
           vehicles[i].infoDescription = json[i].GetField("infoDescription").str;
-          // float.Parse uses the current culture, so on a device using comma decimals a value like
-          // "1.5" may throw or parse wrongly.
-          vehicles[i].directionLightIntensity = float.Parse(json[i].GetField("directionLightIntensity").str);
-          vehicles[i].environmentLightIntensity = float.Parse(json[i].GetField("environmentLightIntensity").str);
+          // The config writes decimals with a dot, whatever the device's culture.
+          vehicles[i].directionLightIntensity = float.Parse(json[i].GetField("directionLightIntensity").str, CultureInfo.InvariantCulture);
+          vehicles[i].environmentLightIntensity = float.Parse(json[i].GetField("environmentLightIntensity").str, CultureInfo.InvariantCulture);
           vehicles[i].modelName = json[i].GetField("modelName").str;
           vehicles[i].modelFullSizeOffset = json[i].GetField("modelFullSizeOffset").str;
           vehicles[i].ModelDownloadFilesize = json[i].GetField("ModelDownloadFilesize").str;
@@ -604,6 +603,7 @@ namespace SpacecraftAR
       {
         menuCanvasInstance.transform.Find("ViewContainer").transform.Find("SelectVehicleView").transform.Find("Carousel").transform.Find("Viewport").transform.Find("Content").transform.GetChild(carousel.selectedIndex).transform.Find("Background").transform.Find("DownloadTitle").transform.Find("Title").GetComponent<Text>().text = "Download Failed!  " + "\n" + "Please check network connection.";
         Debug.Log("Error downloading model " + modelName + " from " + modelWWW.url + "  --  " + modelWWW.error);
+        modelWWW.Dispose();
         yield break;
       }
 
@@ -611,6 +611,7 @@ namespace SpacecraftAR
       // The bundle is saved under the lower-cased model name, the same name CheckForBundle and
       // vehicleUpdateCheck look for.
       File.WriteAllBytes(Application.persistentDataPath + "/assetBundles/" + unityVersion + "/" + platformABDidectoryName + "/" + modelName.ToLower() + ".unity3d", modelWWW.bytes);
+      modelWWW.Dispose();
       
       menuCanvasInstance.transform.Find("ViewContainer").transform.Find("SelectVehicleView").transform.Find("Navbar").transform.Find("TitleButton").transform.Find("Title").GetComponent<Text>().text = "Select Vehicle";
       menuCanvasInstance.transform.Find("ViewContainer").transform.Find("SelectVehicleView").transform.Find("Carousel").transform.Find("Viewport").transform.Find("Content").transform.GetChild(carousel.selectedIndex).transform.Find("Background").transform.Find("DownloadTitle").gameObject.SetActive(false);
