@@ -258,6 +258,8 @@ namespace SpacecraftAR
                     Debug.Log("Model is available");
                     transform.parent.Find("Navbar").transform.Find("TitleButton").transform.Find("Title").GetComponent<Text>().text = "Select Vehicle";
 
+                    transform.Find("Viewport").transform.Find("Content").transform.GetChild(selectedIndex).transform.Find("Background").transform.Find("DownloadImage").gameObject.SetActive(false);
+
                     transform.Find("Viewport").transform.Find("Content").transform.GetChild(selectedIndex).transform.Find("Background").transform.Find("DownloadTitle").gameObject.SetActive(false);
                 }
             }
