@@ -199,10 +199,6 @@ namespace SpacecraftAR
 
 						Texture2D wallpaper = new Texture2D(100, 100);
 
-						if (!File.Exists(Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred))
-						{
-							Debug.Log("File " + Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred + " not available! ");
-						}
 						Debug.Log("File " + Application.persistentDataPath + "/images/" + config.vehicles[i].menuImageBlurred + " available??? ");
 						// initializeVehicleAsset has found this image, so the read does not throw.
 						wallpaper.LoadImage(

@@ -7,7 +7,6 @@ namespace SpacecraftAR
     {
         private ARTouchController touchController;
         private ParseConfigFile parseConfig;
-        private float initialZPosition;
         private Vector3 fullsizeScale, previousScale;
 
         public bool IsFullSize { get; private set; }
@@ -19,9 +18,6 @@ namespace SpacecraftAR
             // zero component on any axis yields infinity.
             Vector3 normalScale = transform.GetChild(0).localScale;
             fullsizeScale = new Vector3(1f / normalScale.x, 1f / normalScale.y, 1f / normalScale.z);
-
-            // Recorded once here.
-            initialZPosition = transform.GetChild(0).localPosition.z;
             parseConfig = FindObjectOfType<ParseConfigFile>();
         }
 

@@ -79,7 +79,6 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            mainThread = Environment.CurrentManagedThreadId;
             System.Threading.SynchronizationContext.SetSynchronizationContext(mainThreadContext);
             if (RealTime)
             {
