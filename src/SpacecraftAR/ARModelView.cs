@@ -155,9 +155,9 @@ namespace SpacecraftAR
                 // controls under the view-object root, so they are visible only in that state.
                 var instance = factory.InstantiateUserVehicle(hit.CreateAnchor(), navargs.Vehicle);
                 
-                foreach (var identifierUIController in instance.GetComponents<IVehicleUIDelegate>())
+                foreach (var vehicleUIDelegate in instance.GetComponents<IVehicleUIDelegate>())
                 {
-                    identifierUIController.InsertControls(viewObjectStateRoot.transform as RectTransform);
+                    vehicleUIDelegate.InsertControls(viewObjectStateRoot.transform as RectTransform);
                 }
             }
         }

@@ -388,12 +388,12 @@ namespace SpacecraftAR
         bool foundMatch = false;
         // The flags are reset on every pass, before the compare, so a vehicle not in the list ends
         // with both flags false.
-        foreach (string throwAway in includedVehicles)
+        foreach (string includedVehicle in includedVehicles)
         {
           // Added to fix "Error updating vehicle: Can't modify a ScriptableObject."
           vehicles[i].isIncludedInApp = false;
           vehicles[i].isDownloaded = false;
-          if (vehicles[i].vehicleName.ToLower().Equals(throwAway.ToLower()))
+          if (vehicles[i].vehicleName.ToLower().Equals(includedVehicle.ToLower()))
           {
             foundMatch = true;
             vehicles[i].isIncludedInApp = true;

@@ -151,7 +151,7 @@ namespace SpacecraftAR
             Debug.Log("Creating new VehicleAsset from vehicle " + vehicle.vehicleName);
             //Backgrond Image
 
-            Texture2D b = new Texture2D(100, 100);
+            Texture2D backgroundTexture = new Texture2D(100, 100);
             string tempFileLocAndName = Application.persistentDataPath + "/images/" + vehicle.menuImage;
 
             //if we don't have the asset bundle, use the downloaded image
@@ -170,40 +170,40 @@ namespace SpacecraftAR
             }
 
             Debug.Log("Loading Backgrond Image --" + tempFileLocAndName);
-            b.LoadImage(File.ReadAllBytes(tempFileLocAndName));
+            backgroundTexture.LoadImage(File.ReadAllBytes(tempFileLocAndName));
             // Uses 100 pixels per unit, with the pivot at the center, over the whole texture.
-            _carouselBackground = Sprite.Create(b, new Rect(0.0f, 0.0f, b.width, b.height), new Vector2(0.5f, 0.5f), 100.0f);
+            _carouselBackground = Sprite.Create(backgroundTexture, new Rect(0.0f, 0.0f, backgroundTexture.width, backgroundTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
             /**************/
             /* Blurred Image */
             /**************/
-            Texture2D f = new Texture2D(100, 100);
+            Texture2D blurredTexture = new Texture2D(100, 100);
             if (File.Exists(Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred) == false)
             {
                 Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred + " not available! ");
-                Destroy(f);
+                Destroy(blurredTexture);
                 return false;
             }
 
             Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred + " available??? ");
-            f.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred));
-            _carouselBlurredBackground = Sprite.Create(f, new Rect(0.0f, 0.0f, f.width, f.height), new Vector2(0.5f, 0.5f), 100.0f);
+            blurredTexture.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/images/" + vehicle.menuImageBlurred));
+            _carouselBlurredBackground = Sprite.Create(blurredTexture, new Rect(0.0f, 0.0f, blurredTexture.width, blurredTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
 
             /**************/
             /* Info Image */
             /**************/
-            Texture2D c = new Texture2D(100, 100);
+            Texture2D infoTexture = new Texture2D(100, 100);
             if (File.Exists(Application.persistentDataPath + "/images/" + vehicle.infoImage) == false)
             {
                 Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.infoImage + " not available! ");
-                Destroy(c);
+                Destroy(infoTexture);
                 return false;
             }
 
             Debug.Log("File " + Application.persistentDataPath + "/images/" + vehicle.infoImage + " available??? ");
-            c.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/images/" + vehicle.infoImage));
-            infoImage = Sprite.Create(c, new Rect(0.0f, 0.0f, c.width, c.height), new Vector2(0.5f, 0.5f), 100.0f);
+            infoTexture.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/images/" + vehicle.infoImage));
+            infoImage = Sprite.Create(infoTexture, new Rect(0.0f, 0.0f, infoTexture.width, infoTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
 
             /**************/
@@ -212,8 +212,8 @@ namespace SpacecraftAR
             string fileName = Application.persistentDataPath + "/infoFiles/" + vehicle.infoDescription;
 
             /* we need to determine the correct language */
-            LocalizationService localizationLocator = ServiceLocator.LocateService<LocalizationService>();
-            SystemLanguage language = localizationLocator ? localizationLocator.CurrentLanguage : SystemLanguage.English; // Fallback
+            LocalizationService localizationService = ServiceLocator.LocateService<LocalizationService>();
+            SystemLanguage language = localizationService ? localizationService.CurrentLanguage : SystemLanguage.English; // Fallback
    
             // Both simplified and traditional Chinese load the "_sch" file; every other language
             // loads "_en". For example, an infoDescription of "x" becomes "x_sch.json" or
