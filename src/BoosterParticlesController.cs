@@ -70,12 +70,7 @@ public class BoosterParticlesController : MonoBehaviour {
         {
             ParticleSystem thruster = _largeBoosterThrusters[i];
             ParticleSystem.MainModule particleMain = thruster.main;
-            ParticleSystemRenderer renderer = thruster.transform.GetComponent<ParticleSystemRenderer>();
             particleMain.startColor = newColor;
-
-            ParticleSystem.VelocityOverLifetimeModule velocityLifetimeModule = thruster.velocityOverLifetime;
-
-            ParticleSystem.EmissionModule emissionModule = thruster.emission;
         }
         newColor = _smallThrusterColor;
         newColor.a = smallBoosterAlpha;

@@ -23,7 +23,6 @@ public class ParticleSeek : MonoBehaviour
 			ParticleSystem.Particle particle = particles[i];
 			Vector3 particlePosition;
 
-			ParticleSystem.MainModule main = ps.main;
 			// Particle positions are converted to world space so they can be compared with
 			// target.position.
 			if( ps.main.simulationSpace == ParticleSystemSimulationSpace.Local )

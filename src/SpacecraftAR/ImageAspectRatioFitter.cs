@@ -39,7 +39,7 @@ namespace SpacecraftAR
                 Texture2D texture = image.sprite.texture;
 
                 // Example: a 1920x1080 texture gives 1.777.
-                aspectRatio = (float)texture.width / (float)texture.height;
+                aspectRatio = (float)texture.width / texture.height;
             }
             else
             {

@@ -215,7 +215,7 @@ namespace SpacecraftAR {
             }
 
             var prev = stack[stack.Count - 1];
-            var next = stack[stack.Count - 2]; ;
+            var next = stack[stack.Count - 2];
 
             // Removed before the callbacks so handlers see the stack already in its new state.
             stack.RemoveLast();

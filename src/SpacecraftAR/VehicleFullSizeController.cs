@@ -40,10 +40,9 @@ namespace SpacecraftAR
 
             try
             {
-                string tempString = "0";
                 // Drops the last 15 characters of the object name to get the model name used for
                 // the config lookup; a name shorter than 15 characters throws here.
-                tempString = parseConfig.getVehicleByModelName(gameObject.name.Substring(0, gameObject.name.Length - 15)).modelFullSizeOffset;
+                string tempString = parseConfig.getVehicleByModelName(gameObject.name.Substring(0, gameObject.name.Length - 15)).modelFullSizeOffset;
                 // Any failure in the lookup or the parse leaves the offset at 0, so the size
                 // switch still happens without a vertical correction.
                 fullSizeVerticalOffset = float.Parse(tempString);

@@ -39,22 +39,12 @@ namespace UnityEngine
             public Transform customSimulationSpace { get { return ps.customSimulationSpace; } set { ps.customSimulationSpace = value; } }
         }
 
-        public struct VelocityOverLifetimeModule
-        {
-        }
-
-        public struct EmissionModule
-        {
-        }
-
         [SerializeField] private MinMaxGradient startColor = new MinMaxGradient(new Color(1f, 1f, 1f, 1f));
         [SerializeField] private ParticleSystemSimulationSpace simulationSpace;
         [SerializeField] private Transform customSimulationSpace;
         [NonSerialized] private readonly List<Particle> particles = new List<Particle>();
 
         public MainModule main { get { return new MainModule(this); } }
-        public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(); } }
-        public EmissionModule emission { get { return new EmissionModule(); } }
         public int particleCount { get { return particles.Count; } }
 
         public int GetParticles(Particle[] buffer)
@@ -92,9 +82,5 @@ namespace UnityEngine
                 particles[i] = p;
             }
         }
-    }
-
-    public sealed class ParticleSystemRenderer : Renderer
-    {
     }
 }
